@@ -23,7 +23,7 @@ public class AnalyticsManager
         });
         Analytics.FlushEvents();
 
-        if (type == ADType.Reward) {
+        if (type == ADType.REWARD) {
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("ca_reward_type", rewardType.ToString());
             parameters.Add("ca_placement_id", placement.ToString());
@@ -49,7 +49,7 @@ public class AnalyticsManager
     }
 
     public static void ExitAd(ADType type, ADRewardType rewardType, ADPlacement placement, bool rewarded) {
-        if (type == ADType.Reward) {
+        if (type == ADType.REWARD) {
             //ca_ad_rv_completed
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("ca_reward_type", rewardType.ToString());

@@ -2,13 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum CameraMoveSpeed
-{
-    FAST,
-    NORMAL,
-    SLOW,
-}
-
 public class CameraController : GameObjectSingleton<CameraController>
 {
     private const float MIN_DISTANCE = 0.1f;

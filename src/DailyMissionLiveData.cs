@@ -1,13 +1,6 @@
 using Lib.RapidSheetData;
 using System;
 
-public enum DailyMissionType {
-	NONE = 0,
-	ADVENTURE_STAGE,
-	DIMENSION_ROAD_STAGE,
-	FISHING
-}
-
 [RSDObject]
 public class DailyMissionMetaData : GameMetaData {
 	public DailyMissionType type { get; set; }

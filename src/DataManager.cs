@@ -1415,7 +1415,7 @@ public class DataManager : GameObjectSingleton<DataManager>
 		if (settingData == null)
 		{
 			settingData = new SettingData();
-			settingData.language = Application.systemLanguage == SystemLanguage.Korean ? Language.KOR : Language.ENG;
+			settingData.language = Application.systemLanguage == SystemLanguage.Korean ? Language.KR : Language.EN;
 			SaveData(ConfigData);
 		}
 	}

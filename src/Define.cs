@@ -43,7 +43,8 @@ public enum CharacterState
     ATTACK,
     DIE,
     STUN,
-    WAIT
+    WAIT,
+    HEAL
 }
 
 //Funnel
@@ -314,6 +315,8 @@ public enum ImageMessagePopType
     DIA_L,
     GOLD_M,
     GOLD_L,
+    GOLD,
+    SILVER,
 }
 
 //언어

@@ -74,7 +74,7 @@ public class HeroPop : UEPopup
         Instantiate(liveData.metaId);
         heroStar.SetStar(metaData.star);
         // Only Korean uses nameK; every other language shows nameE.
-        nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.kr ? metaData.nameK : metaData.nameE;
+        nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? metaData.nameK : metaData.nameE;
 
         btnBattleText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.HERO_BT_JOIN_BATTLE);
         btnRestText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.HERO_BT_REST);

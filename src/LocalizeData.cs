@@ -1,10 +1,5 @@
 using Lib.RapidSheetData;
 
-public enum Language {
-	KR,
-	EN
-}
-
 [RSDObject]
 public class LocalizeData : GameMetaData {
 	public string display { get; set; }				//디스플레이 텍스트

@@ -98,7 +98,7 @@ public class LoginRewardItem : MonoBehaviour
             case RewardType.HERO:
                 var metaData = GameObjectSingleton<MetaDataLoader>.Instance.HeroMetaDatas.Find(
                     h => h.id == reward.value);
-                rewardText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.kr ? metaData.nameK : metaData.nameE;
+                rewardText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? metaData.nameK : metaData.nameE;
                 break;
         }
     }

@@ -79,7 +79,7 @@ public class MetaDataLoader : GameObjectSingleton<MetaDataLoader>
         LocalizeData data = localizeDatas.Find(l => l.id == (int) localize);
         if (data != null)
         {
-            return GameObjectSingleton<GameManager>.Instance.Language == Language.Korean ? data.kr : data.en;
+            return GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? data.kr : data.en;
         }
 
         return string.Empty;

@@ -11,9 +11,9 @@ using Newtonsoft.Json;
 public class NetworkManager : GameObjectSingleton<NetworkManager>
 {
     private readonly string apiVersion = "v1";
-    private readonly string baseURL = "https://api-prod.example/api";
+    private readonly string baseURL = Environment.GetEnvironmentVariable("GAME_API_URL") ?? "https://api-prod.example/api";
     private readonly string baseURL_DEV = "https://api-dev.example/api";
-    private readonly string couponURL = "https://coupons.example/coupons";
+    private readonly string couponURL = Environment.GetEnvironmentVariable("GAME_COUPON_URL") ?? "https://coupons.example/coupons";
 
     static string token;
 
@@ -167,7 +167,7 @@ public class NetworkManager : GameObjectSingleton<NetworkManager>
             }));
     }
 
-    public void UpdateNetworkUser(bool updateDeck, UnityAction<bool> onResult)
+    public void UpdateNetworkUser(bool updateDeck = false, UnityAction<bool> onResult = null)
     {
         string uid = DataManager.Instance.UserData.sid;
 
@@ -413,7 +413,7 @@ public class NetworkManager : GameObjectSingleton<NetworkManager>
         para.bp = DataManager.Instance.UserData.battleP;
         para.chestup = DataManager.Instance.UserData.chestUpgrade.purchased;
         para.gpack1 = DataManager.Instance.UserData.growthPackage01.purchased;
-        para.gpack2 = DataManager.Instance.UserData.growthPackage01.purchased;
+        para.gpack2 = DataManager.Instance.UserData.growthPackage02.purchased;
         para.rebirth = DataManager.Instance.UserData.rebirthCount;
         para.loginDay = DataManager.Instance.UserData.loginDay;
         para.chestOpen = (int)DataManager.Instance.UserData.chestOpen;

@@ -141,7 +141,7 @@ public class SettingPop : UEPopup
 	{
 		AudioManager.PlaySFX(SFX_UI.button_click);
 
-		GameObjectSingleton<GameManager>.Instance.Language = on ? Language.KOREAN : Language.ENGLISH;
+		GameObjectSingleton<GameManager>.Instance.Language = on ? Language.KR : Language.EN;
 
 		GameObjectSingleton<UIMain>.Instance.UpdateLocalizeText();
 
@@ -152,7 +152,7 @@ public class SettingPop : UEPopup
 	{
 		AudioManager.PlaySFX(SFX_UI.button_click);
 
-		GameObjectSingleton<GameManager>.Instance.Language = on ? Language.ENGLISH : Language.KOREAN;
+		GameObjectSingleton<GameManager>.Instance.Language = on ? Language.EN : Language.KR;
 		GameObjectSingleton<UIMain>.Instance.UpdateLocalizeText();
 		UpdateLocalizeText();
 	}
@@ -220,7 +220,7 @@ public class SettingPop : UEPopup
 
 		// Only the matching toggle is switched on; any language other than Korean selects the
 		// English toggle.
-		if (GameObjectSingleton<GameManager>.Instance.Language == Language.KOREAN)
+		if (GameObjectSingleton<GameManager>.Instance.Language == Language.KR)
 		{
 			lanKR.isOn = true;
 		}

@@ -5,7 +5,8 @@ using UnityEngine;
 public enum TrainingValueType {
 	NONE = 0,
 	PERCENTAGE,
-	INTEGER
+	INTEGER,
+	MINUTE
 }
 
 [RSDObject]

@@ -2,13 +2,6 @@ using System;
 using Lib.RapidSheetData;
 using UnityEngine;
 
-public enum EffectTarget {
-	HERO = 0,
-	QUEST,
-	TOWER_SKILL,
-	TRAINING
-}
-
 [RSDObject]
 public class TreasureMetaData : GameMetaData {
 	public string nameK { get; set; }

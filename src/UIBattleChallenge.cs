@@ -67,7 +67,7 @@ public class UIBattleChallenge : MonoBehaviour
     {
         if (GameObjectSingleton<AdmobManager>.Instance.CheckRewardBasedVideo())
         {
-            AnalyticsManager.RequestShowAd(ADType.REWARD, ADRewardType.ETC, ADPlacement.PVP);
+            AnalyticsManager.RequestShowAd(ADType.REWARD, ADRewardType.ETC, ADPlacement.PVP, true);
             GameObjectSingleton<AdmobManager>.Instance.PlayReward((success) =>
             {
                 if (success)

@@ -44,7 +44,7 @@ public class UIBattleInfoItem : MonoBehaviour
 
             star.SetStar(this.data.MetaData.star);
 
-            nameText.text = GameObjectSingleton<GameManager>.Instance.Language == SystemLanguage.Korean ?
+            nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ?
                 this.data.MetaData.nameK : this.data.MetaData.nameE;
 
             forcedlevelText.text = this.data.forcedLevel == 0 ?

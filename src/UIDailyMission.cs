@@ -106,7 +106,7 @@ public class UIDailyMission : MonoBehaviour
 
             missionDoneImage[i].enabled = isDone;
             missionCountText[i].text = (isDone ? string.Empty : (data.currentValue + "/" + data.MetaData.value));
-            missionTitleText[i].text = (GameObjectSingleton<GameManager>.Instance.Language == Language.KOREAN ? data.MetaData.descriptionK : data.MetaData.descriptionE);
+            missionTitleText[i].text = (GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? data.MetaData.descriptionK : data.MetaData.descriptionE);
             missionRewardText[i].text = data.MetaData.rewards.ToString();
         }
 

@@ -21,7 +21,7 @@ public class UIGuide : MonoBehaviour
 	{
 		GuideData guideData = GameObjectSingleton<MetaDataLoader>.Instance.GuideDatas[Random.Range(0, GameObjectSingleton<MetaDataLoader>.Instance.GuideDatas.Count)];
 
-		string contents = GameObjectSingleton<GameManager>.Instance.Language == Language.KOR ? guideData.kr : guideData.en;
+		string contents = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? guideData.kr : guideData.en;
 
 		GameObject obj = Instantiate(prefab);
 		obj.transform.SetParent(transform);

@@ -243,7 +243,7 @@ public class UIHeroAdvancement : MonoBehaviour
         titleText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.HERO_ADT_TITLE);
         diffTitleText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.HERO_ADT_STAT_CHANGE);
 
-        beforeNameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KOREAN ? beforeData.nameK : beforeData.nameE;
+        beforeNameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? beforeData.nameK : beforeData.nameE;
         beforePowerUpText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.HERO_ADT_MAX_POWER) + " +" + beforeCostData.maxLevel;
         beforeAtkTitleText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.STAT_ATTACK) + " : ";
         beforeHpTitleText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.STAT_HP) + " : ";
@@ -252,7 +252,7 @@ public class UIHeroAdvancement : MonoBehaviour
         beforeHpText.text = beforeData.hp.ToString();
         beforeDefText.text = beforeData.def.ToString();
 
-        afterNameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KOREAN ? afterData.nameK : afterData.nameE;
+        afterNameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? afterData.nameK : afterData.nameE;
         afterPowerUpText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.HERO_ADT_MAX_POWER) + " +" + afterCostData.maxLevel;
         afterAtkTitleText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.STAT_ATTACK) + " : ";
         afterHpTitleText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.STAT_HP) + " : ";

@@ -82,7 +82,7 @@ public class UIHeroAllItem : UEListComponent
 
     private void UpdateData()
     {
-        nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KOREAN ? data.MetaData.nameK : data.MetaData.nameE;
+        nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? data.MetaData.nameK : data.MetaData.nameE;
         forcedlevelText.text = data.forcedLevel == 0 ? string.Empty : "+" + data.forcedLevel;
     }
 

@@ -425,7 +425,7 @@ public class UIHeroDetail : MonoBehaviour
         this.multi10Price = DataManager.Instance.GetHeroNextForcePrice(this.data, MULTI_UPGRADE_10);
         this.multi100Price = DataManager.Instance.GetHeroNextForcePrice(this.data, MULTI_UPGRADE_100);
 
-        nameText.text = GameManager.Instance.Language == Language.KOREAN ? this.data.MetaData.nameK : this.data.MetaData.nameE;
+        nameText.text = GameManager.Instance.Language == Language.KR ? this.data.MetaData.nameK : this.data.MetaData.nameE;
 
         priceText.text = heroForcePrice.ToString();
         price10xText.text = this.multi10Price.ToString();

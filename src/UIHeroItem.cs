@@ -334,7 +334,7 @@ public class UIHeroItem : UEListComponent
         this.multi10Price = GameObjectSingleton<DataManager>.Instance.GetHeroNextPrice(this.data, MULTI_UPGRADE_10);
         this.multi100Price = GameObjectSingleton<DataManager>.Instance.GetHeroNextPrice(this.data, MULTI_UPGRADE_100);
 
-        this.nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Subtitle.KOREAN ?
+        this.nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ?
                 data.MetaData.nameK : data.MetaData.nameE;
         this.priceText.text = GameObjectSingleton<DataManager>.Instance.GetHeroPrice(this.data).ToString(1);
         this.price10xText.text = this.multi10Price.ToString(1);

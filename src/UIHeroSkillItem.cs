@@ -21,7 +21,7 @@ public class UIHeroSkillItem : MonoBehaviour
     {
         this.levelText.text = level.ToString();
 
-        this.descText.text = (GameObjectSingleton<GameManager>.Instance.Language == Subtitle.KOREAN ? data.nameK : data.nameE)
+        this.descText.text = (GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? data.nameK : data.nameE)
             + " +" + this.GetValueText(data, doubled ? 2 : 1);
 
         this.levelText.color = enabled ? (doubled ? this.forcedColor : this.onColor) : this.disColor;

@@ -222,7 +222,7 @@ public class UIQuestItem : UEListComponent
         this.multi10Price = GameObjectSingleton<DataManager>.Instance.GetQuestNextPrice(data, MULTI_UPGRADE_10);
         this.multi100Price = GameObjectSingleton<DataManager>.Instance.GetQuestNextPrice(data, MULTI_UPGRADE_100);
 
-        this.nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Subtitle.KOREAN ?
+        this.nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ?
                 data.MetaData.nameK : data.MetaData.nameE;
         this.nameText.color = data.level > 0 ? this.titleEnabledColor : this.titleDisabledColor;
         this.thumbDisabledImage.enabled = data.level == 0;

@@ -53,7 +53,7 @@ public class UITop : MonoBehaviour
 
 		dungeonAutoText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.UI_DUNGEON_AUTO);
 
-		if (GameObjectSingleton<GameManager>.Instance.Language == Language.KOR)
+		if (GameObjectSingleton<GameManager>.Instance.Language == Language.KR)
 		{
 			rebirthBtnOffImage.sprite = rebirthBtnOffSpriteKR;
 			rebirthBtnOffImage.SetNativeSize();

@@ -131,7 +131,7 @@ public class UITreasureItem : UEListComponent
 
     private void UpdateLiveData()
     {
-        nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.Kor ? data.MetaData.nameK : data.MetaData.nameE;
+        nameText.text = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? data.MetaData.nameK : data.MetaData.nameE;
 
         buyBtn.SetActive(data.level == 0);
 
@@ -170,7 +170,7 @@ public class UITreasureItem : UEListComponent
 
         levelText.text = data.level == 0 ? string.Empty : "LV " + data.level.ToString("n0");
 
-        var desc = GameObjectSingleton<GameManager>.Instance.Language == Language.Kor ? data.MetaData.infoK : data.MetaData.infoE;
+        var desc = GameObjectSingleton<GameManager>.Instance.Language == Language.KR ? data.MetaData.infoK : data.MetaData.infoE;
         descText.text = string.Format(desc, GetValueStr());
     }
 

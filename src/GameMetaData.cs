@@ -1,0 +1,7 @@
+using Lib.RapidSheetData;
+
+[RSDObject]
+public class GameMetaData
+{
+    public int id { get; set; }
+}

@@ -1,0 +1,7 @@
+public enum RewardType
+{
+    DIA,
+    HEROPOINT,
+    KEY,
+    HERO,
+}

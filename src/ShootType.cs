@@ -1,0 +1,6 @@
+public enum ShootType
+{
+    ARC,
+    LINE,
+    BULLET,
+}

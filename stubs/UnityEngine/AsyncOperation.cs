@@ -1,0 +1,9 @@
+// Stand-in for Unity's UnityEngine.AsyncOperation (engine not available here).
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; }
+        public float progress => isDone ? 1f : 0f;
+    }
+}

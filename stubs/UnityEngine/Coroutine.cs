@@ -1,0 +1,24 @@
+// Stand-in for Unity's UnityEngine.Coroutine (engine not available here).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour owner;
+        internal readonly IEnumerator routine;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object waitFor;
+        internal float resumeAt;
+        internal int steppedFrame;
+        internal bool done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            this.owner = owner;
+            this.routine = routine;
+            stack.Push(routine);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Unity's UnityEngine.Debug (engine not available here).
+using System;
+
+namespace UnityEngine
+{
+    public class Debug
+    {
+        public static void Log(object message) => Console.Out.WriteLine(message);
+        public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + message);
+        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
+        public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
+    }
+}
