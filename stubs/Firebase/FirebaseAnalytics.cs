@@ -20,7 +20,7 @@ namespace Firebase.Analytics
     {
         public static void LogEvent(string name, params Parameter[] parameters)
         {
-            Console.WriteLine("[Firebase] LogEvent " + name + " " + string.Join(" ", parameters.Select(p => p.name + "=" + p.value)));
+            Console.WriteLine(string.Join(" ", new[] { "[Firebase] LogEvent", name }.Concat(parameters.Select(p => p.name + "=" + p.value))));
         }
 
         public static void SetUserId(string userId)

@@ -95,7 +95,7 @@ namespace GoogleMobileAds.Api
                 return;
             }
             loaded = false;
-            AdPlayer.Play(() => OnAdOpening?.Invoke(this, EventArgs.Empty), () => OnAdClosed?.Invoke(this, EventArgs.Empty));
+            AdPlayer.Play(() => OnAdOpening?.Invoke(this, EventArgs.Empty), () => OnAdClosed?.Invoke(this, EventArgs.Empty), AdPlayer.BackToGame);
         }
 
         public void Destroy()
@@ -141,11 +141,12 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             AdPlayer.Play(() => OnAdOpening?.Invoke(this, EventArgs.Empty), () => OnAdStarted?.Invoke(this, EventArgs.Empty),
-                () => OnAdRewarded?.Invoke(this, new Reward()), () => OnAdClosed?.Invoke(this, EventArgs.Empty));
+                () => OnAdRewarded?.Invoke(this, new Reward()), () => OnAdClosed?.Invoke(this, EventArgs.Empty), AdPlayer.BackToGame);
         }
     }
 
-    // Hidden runner kept across scenes: runs one step of the showing ad each frame.
+    // Hidden runner kept across scenes: runs one step of the showing ad each frame; the full-screen ad ends with the
+    // app's pause and resume, as on Android.
     internal class AdPlayer : MonoBehaviour
     {
         static AdPlayer runner;
@@ -164,6 +165,11 @@ namespace GoogleMobileAds.Api
             {
                 runner.steps.Enqueue(step);
             }
+        }
+
+        internal static void BackToGame()
+        {
+            PlayerLoop.appSwitch = true;
         }
 
         void Update()

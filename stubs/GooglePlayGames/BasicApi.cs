@@ -125,7 +125,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
         static string PathOf(ISavedGameMetadata metadata)
         {
-            string dir = Path.Combine(PlayGamesPlatform.DataFolder, "savedgames");
+            string dir = Path.Combine(UnityEngine.Application.persistentDataPath, "savedgames");
             Directory.CreateDirectory(dir);
             return Path.Combine(dir, metadata.Filename);
         }

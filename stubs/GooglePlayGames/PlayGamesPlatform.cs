@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
+using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
 namespace GooglePlayGames
@@ -30,7 +31,10 @@ namespace GooglePlayGames
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
-            instance = new PlayGamesPlatform();
+            if (instance == null)
+            {
+                instance = new PlayGamesPlatform();
+            }
         }
 
         public static PlayGamesPlatform Activate()
@@ -38,24 +42,10 @@ namespace GooglePlayGames
             return Instance;
         }
 
-        internal static string DataFolder
-        {
-            get
-            {
-                string dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-                if (string.IsNullOrEmpty(dir))
-                {
-                    dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-data");
-                }
-                Directory.CreateDirectory(dir);
-                return dir;
-            }
-        }
-
         // One line a score: board, user, score (tab-separated); each user keeps his best score.
         static string BoardFile
         {
-            get { return Path.Combine(DataFolder, "leaderboards.tsv"); }
+            get { return Path.Combine(Application.persistentDataPath, "leaderboards.tsv"); }
         }
 
         static List<string[]> ReadScores(string board)

@@ -16,7 +16,7 @@ namespace Spine
 
     public class EventData
     {
-        public EventData(string name)
+        internal EventData(string name)
         {
             Name = name;
         }
@@ -26,13 +26,13 @@ namespace Spine
 
     public class Event
     {
-        public Event(float time, EventData data)
+        internal Event(float time, EventData data)
         {
             Time = time;
             Data = data;
         }
 
-        public float Time { get; private set; }
+        internal float Time { get; private set; }
         public EventData Data { get; private set; }
     }
 
@@ -40,7 +40,7 @@ namespace Spine
     {
         internal readonly List<Event> events = new List<Event>();
 
-        public Animation(string name, float duration)
+        internal Animation(string name, float duration)
         {
             Name = name;
             Duration = duration;
@@ -57,7 +57,7 @@ namespace Spine
 
     public class AnimationStateData
     {
-        public AnimationStateData(SkeletonData skeletonData)
+        internal AnimationStateData(SkeletonData skeletonData)
         {
             SkeletonData = skeletonData;
         }
@@ -90,7 +90,7 @@ namespace Spine
         readonly AnimationStateData data;
         internal TrackEntry current;
 
-        public AnimationState(AnimationStateData data)
+        internal AnimationState(AnimationStateData data)
         {
             this.data = data;
         }

@@ -1,17 +1,15 @@
 // Stand-in for the engine's tracking of web requests: frames wait for HTTP calls in flight, so that simulated time never runs ahead of them.
-using System;
-using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.Threading;
 
 namespace UnityEngine
 {
-    internal sealed class HttpTracker : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    internal sealed class HttpTracker : EventListener
     {
+        private static readonly HttpTracker instance = new HttpTracker();
         private static int inFlight;
         private static int finished;
-
-        static HttpTracker() => DiagnosticListener.AllListeners.Subscribe(new HttpTracker());
 
         internal static void WaitIdle()
         {
@@ -22,37 +20,29 @@ namespace UnityEngine
             }
             if (Interlocked.Exchange(ref finished, 0) > 0)
             {
-                Thread.Sleep(5);
+                Thread.Sleep(2);
             }
         }
 
-        public void OnNext(DiagnosticListener listener)
+        protected override void OnEventSourceCreated(EventSource source)
         {
-            if (listener.Name == "HttpHandlerDiagnosticListener")
+            if (source.Name == "System.Net.Http")
             {
-                listener.Subscribe(this);
+                EnableEvents(source, EventLevel.Informational);
             }
         }
 
-        public void OnNext(KeyValuePair<string, object> e)
+        protected override void OnEventWritten(EventWrittenEventArgs e)
         {
-            if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+            if (e.EventName == "RequestStart")
             {
                 Interlocked.Increment(ref inFlight);
             }
-            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+            else if (e.EventName == "RequestStop")
             {
                 Interlocked.Decrement(ref inFlight);
                 Interlocked.Exchange(ref finished, 1);
             }
-        }
-
-        public void OnCompleted()
-        {
-        }
-
-        public void OnError(Exception error)
-        {
         }
     }
 }

@@ -2,8 +2,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -14,10 +14,9 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> toDestroy = new List<Object>();
-        internal static readonly List<Task> pendingTasks = new List<Task>();
         internal static List<Component> building;
         internal static bool appSwitch;
-        private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+        private static readonly Dictionary<string, Dictionary<Type, MethodInfo>> methods = new Dictionary<string, Dictionary<Type, MethodInfo>>();
 
         internal static void AddRoot(GameObject go)
         {
@@ -147,23 +146,28 @@ namespace UnityEngine
             }
         }
 
-        internal static object Send(Object target, string message, params object[] args)
+        private static MethodInfo Find(Type type, string message, int argCount)
         {
-            Type type = target.GetType();
-            if (!methods.TryGetValue((type, message, args.Length), out MethodInfo method))
+            if (!methods.TryGetValue(message + argCount, out Dictionary<Type, MethodInfo> table))
+            {
+                methods[message + argCount] = table = new Dictionary<Type, MethodInfo>();
+            }
+            if (!table.TryGetValue(type, out MethodInfo method))
             {
                 for (Type t = type; method == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 {
-                    foreach (MethodInfo m in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    {
-                        if (m.Name == message && m.GetParameters().Length == args.Length)
-                        {
-                            method = m;
-                        }
-                    }
+                    method = t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .FirstOrDefault(m => m.Name == message && m.GetParameters().Length == argCount);
                 }
-                methods[(type, message, args.Length)] = method;
+                table[type] = method;
             }
+            return method;
+        }
+
+        internal static object Send(Object target, string message, params object[] args) => Invoke(Find(target.GetType(), message, args.Length), target, args);
+
+        private static object Invoke(MethodInfo method, Object target, object[] args)
+        {
             try
             {
                 return method?.Invoke(target, args);
@@ -270,17 +274,6 @@ namespace UnityEngine
         internal static void Frame()
         {
             HttpTracker.WaitIdle();
-            foreach (Task task in pendingTasks.ToArray())
-            {
-                try
-                {
-                    task.Wait(TimeSpan.FromSeconds(30));
-                }
-                catch (Exception)
-                {
-                }
-            }
-            pendingTasks.RemoveAll(t => t.IsCompleted);
             SceneManagement.SceneManager.LoadPending();
             if (appSwitch)
             {
@@ -335,9 +328,10 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mono in behaviours.ToArray())
             {
-                if (mono.started && Runs(mono))
+                MethodInfo method = Find(mono.GetType(), message, 0);
+                if (method != null && mono.started && Runs(mono))
                 {
-                    Send(mono, message);
+                    Invoke(method, mono, null);
                 }
             }
         }
@@ -425,7 +419,6 @@ namespace UnityEngine
             behaviours.Clear();
             coroutines.Clear();
             toDestroy.Clear();
-            pendingTasks.Clear();
             building = null;
             appSwitch = false;
             Time.timeScale = 1f;

@@ -39,7 +39,6 @@ namespace UnityEngine
                 float ez = MathF.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
                 return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
             }
-            set => this = Euler(value);
         }
 
         private static float Degrees(float rad)

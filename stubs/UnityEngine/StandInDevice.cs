@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Threading.Tasks;
 using UnityEngine.UI;
 
 namespace UnityEngine
@@ -94,8 +93,6 @@ namespace UnityEngine
                 PlayerLoop.Frame();
             }
         }
-
-        public static void WaitFor(Task task) => PlayerLoop.pendingTasks.Add(task);
 
         public static string ScreenText()
         {

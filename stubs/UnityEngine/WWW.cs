@@ -13,7 +13,6 @@ namespace UnityEngine
         public WWW(string url)
         {
             request = Get(url);
-            PlayerLoop.pendingTasks.Add(request);
         }
 
         private async Task Get(string url)

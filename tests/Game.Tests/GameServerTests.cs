@@ -15,39 +15,9 @@ using Xunit;
 // and for coupons through a plain GET as WWW makes it.
 public class GameServerTests
 {
-    private static readonly Lazy<string> server = new Lazy<string>(StartServer);
-
     private static string Api(string path)
     {
-        return server.Value + "/api/v1/" + path;
-    }
-
-    // Runs the server's entry point on a background thread, on a free loopback port.
-    private static string StartServer()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-
-        MethodInfo entry = Assembly.Load("GameServer").EntryPoint;
-        new Thread(() => entry.Invoke(null, new object[] { new[] { "--urls", url } })) { IsBackground = true }.Start();
-        using (HttpClient client = new HttpClient())
-        {
-            for (int i = 0; i < 200; i++)
-            {
-                try
-                {
-                    client.GetAsync(url + "/api/v1/config").Wait();
-                    return url;
-                }
-                catch (AggregateException)
-                {
-                    Thread.Sleep(50);
-                }
-            }
-        }
-        throw new TimeoutException("the game server did not start");
+        return GameRun.ServerUrl + "/api/v1/" + path;
     }
 
     private static (bool success, string text) Run(Func<UnityAction<bool, string>, IEnumerator> request)
@@ -148,7 +118,7 @@ public class GameServerTests
         using (HttpClient client = new HttpClient())
         {
             Func<string, string, NetworkCouponResult> redeem = (code, uid) => JsonConvert.DeserializeObject<NetworkCouponResult>(
-                client.GetStringAsync(server.Value + "/coupons?cid=" + code + "&uid=" + uid + "&secret=YOUR_COUPON_SECRET").Result);
+                client.GetStringAsync(GameRun.ServerUrl + "/coupons?cid=" + code + "&uid=" + uid + "&secret=YOUR_COUPON_SECRET").Result);
 
             NetworkCouponResult good = redeem("WHKEY5", "u1");
             Assert.Null(good.error.message);

@@ -4,7 +4,7 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; set; }
+        public static EventSystem current { get; private set; }
 
         public GameObject currentSelectedGameObject => null;
 

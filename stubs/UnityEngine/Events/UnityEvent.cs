@@ -1,22 +1,7 @@
-// Stand-in for Unity's UnityEngine.Events.UnityEvent<T0> (engine not available here).
-using System.Collections.Generic;
-
+// Stand-in for Unity's UnityEngine.Events.UnityEvent<T0> (engine not available here): the code only subclasses it.
 namespace UnityEngine.Events
 {
     public class UnityEvent<T0>
     {
-        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in listeners.ToArray())
-            {
-                call(arg0);
-            }
-        }
     }
 }

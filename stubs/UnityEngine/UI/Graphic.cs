@@ -8,15 +8,10 @@ namespace UnityEngine.UI
         private static Material defaultMaterial;
 
         [SerializeField] private Color m_Color = Color.white;
-        private Material m_Material;
 
         public Color color { get => m_Color; set => m_Color = value; }
 
-        public Material material
-        {
-            get => m_Material ?? (defaultMaterial ??= new Material { name = "Default UI Material", shader = Shader.Find("UI/Default") });
-            set => m_Material = value;
-        }
+        public virtual Material material => defaultMaterial ??= new Material { name = "Default UI Material", shader = Shader.Find("UI/Default") };
 
         public virtual void SetNativeSize()
         {

@@ -15,7 +15,6 @@ namespace UnityEngine.UI
 
         public Color effectColor { get => m_EffectColor; set => m_EffectColor = value; }
         public Vector2 effectDistance { get => m_EffectDistance; set => m_EffectDistance = value; }
-        public bool useGraphicAlpha { get => m_UseGraphicAlpha; set => m_UseGraphicAlpha = value; }
 
         // Appends a copy of verts[start..end) and moves the originals by (x, y) in the given colour.
         protected void ApplyShadowZeroAlloc(List<UIVertex> verts, Color32 color, int start, int end, float x, float y)
