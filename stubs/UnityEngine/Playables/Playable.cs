@@ -3,5 +3,6 @@ namespace UnityEngine.Playables
 {
     public struct Playable
     {
+        internal object behaviour;
     }
 }

@@ -12,6 +12,8 @@ namespace UnityEngine.Playables
 
         public T GetBehaviour() => behaviour;
 
-        public static implicit operator Playable(ScriptPlayable<T> playable) => new Playable();
+        public static implicit operator Playable(ScriptPlayable<T> playable) => new Playable { behaviour = playable.behaviour };
+
+        public static explicit operator ScriptPlayable<T>(Playable playable) => new ScriptPlayable<T> { behaviour = (T)playable.behaviour };
     }
 }
