@@ -45,6 +45,7 @@ public class DungeonManager : ThemeManager
             GameObjectSingleton<DataManager>.Instance.UserData.key < liveData.MetaData.key)
         {
             GameObjectSingleton<GameManager>.Instance.PlayTheme();
+            GameObjectSingleton<GameManager>.Instance.DungeonAutoPlay = false;
         }
         HandleResult(true);
     }
@@ -83,6 +84,7 @@ public class DungeonManager : ThemeManager
                 GameObjectSingleton<DataManager>.Instance.UserData.key < liveData.MetaData.key)
             {
                 GameObjectSingleton<GameManager>.Instance.PlayTheme();
+                GameObjectSingleton<GameManager>.Instance.DungeonAutoPlay = false;
             }
             HandleResult(true);
         }
@@ -126,7 +128,7 @@ public class DungeonManager : ThemeManager
 
         if (portal != null)
         {
-            portal.Init(0);
+            portal.Init(liveData.MetaData.difficulty);
         }
 
         StartCoroutine(SpawnHeroes());
@@ -236,6 +238,7 @@ public class DungeonManager : ThemeManager
 
         BossLiveData spawnData = CreateBossLiveData(monsterId, monsterLevel, 0, 0);
         Vector2 spawnPosition = monsterSpawnPositions[0].position;
+        monsters = new List<Monster>();
         StartCoroutine(SpawnBoss(spawnPosition, spawnData));
         yield break;
     }

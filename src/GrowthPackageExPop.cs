@@ -155,7 +155,7 @@ public class GrowthPackageExPop : UEPopup
             GameObjectSingleton<DataManager>.Instance.UserData.AddDia(reward.amount);
             reward.rewarded = true;
             GameObjectSingleton<DataManager>.Instance.SaveUserData();
-            AnalyticsManager.GetDia(reward.amount, AnalyticsManager.DIA_CAT_PAID.GROWTH_PACKAGE_01);
+            AnalyticsManager.GetDia(reward.amount, AnalyticsManager.DIA_CAT_PAID.GROWTH_PACKAGE_02);
             AudioManager.PlaySFX(SFX_UI.sfx_get_dia);
         }
         //KEY

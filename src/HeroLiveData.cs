@@ -170,7 +170,7 @@ public class HeroLiveData {
 	public BigNumber GetNextLevelTotalPrice(int nextLevel) {
 		var curPrice = new BigNumber(currentPrice);
 		var result   = new BigNumber(curPrice);
-		for (var i = 0; i < nextLevel; i++) {
+		for (var i = 0; i < nextLevel - 1; i++) {
 			curPrice *= (decimal)costMetaData.incresePrice;
 			result   += curPrice;
 		}

@@ -114,6 +114,21 @@ public class Monster : Character
         return 1;
     }
 
+    protected override void FindTarget()
+    {
+        target = ThemeManager.Instance.FindHero(transform.position.x, metaData.range);
+
+        if (target == null || !target.IsTargetable())
+        {
+            target = null;
+            StartMove();
+        }
+        else if (metaData.type == ATKType.RANGE || metaData.type == ATKType.MAGIC)
+        {
+            state = CharacterState.ATTACK;
+        }
+    }
+
     protected override void Update()
     {
         base.Update();

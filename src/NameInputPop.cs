@@ -25,7 +25,7 @@ public class NameInputPop : UEPopup
 	public static UEPopup ShowPopup()
 	{
 		var pop = GetInstantiateComponent<NameInputPop>("Prefabs/UI/Pop/NameInputPop");
-		pop.Show(DEFAULT_TWEEN_DURATION);
+		pop.Show();
 		return pop;
 	}
 	public void Show()

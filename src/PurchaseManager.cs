@@ -149,6 +149,7 @@ public class PurchaseManager : GameObjectSingleton<PurchaseManager>, IStoreListe
     {
         Debug.Log(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}",
             product.definition.storeSpecificId, failureReason));
+        onPurchaseFinish?.Invoke(false);
     }
 
     #endregion

@@ -248,7 +248,7 @@ public class RebirthPop : UEPopup
 						Application.OpenURL($"market://details?id=com.dorteria.wonderheros");
 						GameObjectSingleton<DataManager>.Instance.UserData.askRewview = false;
 						GameObjectSingleton<DataManager>.Instance.SaveUserData();
-					}, null);
+					}, button2);
 				}
 			}
 		});

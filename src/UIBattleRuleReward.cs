@@ -98,8 +98,8 @@ public class UIBattleRuleReward : MonoBehaviour
         }
         else
         {
-            rewardDateText.text = string.Format(GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.UI_TOP_RANKING), "-");
-            rewardRankText.text = "-";
+            rewardDateText.text = "-";
+            rewardRankText.text = string.Format(GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.UI_TOP_RANKING), "-");
             rewardDiaText.text = "-";
             rewardBpText.text = "-";
             getBtnObj.SetActive(false);

@@ -183,7 +183,7 @@ public class UIHeroDetail : MonoBehaviour
     /// </summary>
     public void OnClickForce10()
     {
-        if (this.data.forcedLevel - MULTI_UPGRADE_10 >= this.data.CostMetaData.maxLevel)
+        if (this.data.forcedLevel + MULTI_UPGRADE_10 > this.data.CostMetaData.maxLevel)
         {
             return;
         }
@@ -218,7 +218,7 @@ public class UIHeroDetail : MonoBehaviour
     /// </summary>
     public void OnClickForce100()
     {
-        if (this.data.forcedLevel - MULTI_UPGRADE_100 >= this.data.CostMetaData.maxLevel)
+        if (this.data.forcedLevel + MULTI_UPGRADE_100 > this.data.CostMetaData.maxLevel)
         {
             return;
         }

@@ -125,7 +125,7 @@ public class UIHeroItem : UEListComponent
 
     public void OnClickUpgrade10()
     {
-        if (data.level - MULTI_UPGRADE_10 >= this.data.CostMetaData.maxLevel)
+        if (data.level + MULTI_UPGRADE_10 > this.data.CostMetaData.maxLevel)
         {
             // 最大レベルに到達？
             return;
@@ -166,7 +166,7 @@ public class UIHeroItem : UEListComponent
 
     public void OnClickUpgrade100()
     {
-        if (data.level - MULTI_UPGRADE_100 >= this.data.CostMetaData.maxLevel)
+        if (data.level + MULTI_UPGRADE_100 > this.data.CostMetaData.maxLevel)
         {
             // 最大レベルに到達？
             return;
@@ -259,7 +259,7 @@ public class UIHeroItem : UEListComponent
 
     public void onClickAdd()
     {
-        if (this.slotBuyPrice < GameObjectSingleton<DataManager>.Instance.UserData.dia)
+        if (this.slotBuyPrice <= GameObjectSingleton<DataManager>.Instance.UserData.dia)
         {
             UIHeroContent.Instance.ShowAllTab();
         }

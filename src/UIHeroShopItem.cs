@@ -97,7 +97,7 @@ public class UIHeroShopItem : UEListComponent
     {
         AudioManager.PlaySFX(SFX_UI.button_click);
 
-        if (data.MetaData.costHeroPoint <= GameObjectSingleton<DataManager>.Instance.UserData.heroP)
+        if (GameObjectSingleton<DataManager>.Instance.GetHeroCostHeroPoint(data.MetaData) <= GameObjectSingleton<DataManager>.Instance.UserData.heroP)
         {
             GameObjectSingleton<DataManager>.Instance.UserData.heroP -= GameObjectSingleton<DataManager>.Instance.GetHeroCostHeroPoint(data.MetaData);
             GameObjectSingleton<DataManager>.Instance.SaveUserData();

@@ -503,6 +503,7 @@ public class UIShopContent : TabContent
             if(GameObjectSingleton<DataManager>.Instance.ShopHeroList.endTime < GameManager.Now.Ticks)
             {
                 GameObjectSingleton<DataManager>.Instance.ReFreshShopHeroList();
+                InitHeroList();
             }
         }
         else

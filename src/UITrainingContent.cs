@@ -43,6 +43,7 @@ public class UITrainingItem : UEListComponent
             if (GameObjectSingleton<DataManager>.Instance.PurchaseUsingDia(data.PriceJewel))
             {
                 GameObjectSingleton<DataManager>.Instance.SaveUserData();
+                AnalyticsManager.UseDia(data.PriceJewel, AnalyticsManager.DIA_CAT_USE.TRAINING);
                 data.LevelUp();
                 GameObjectSingleton<DataManager>.Instance.SaveTrainingData();
 
@@ -50,7 +51,6 @@ public class UITrainingItem : UEListComponent
                 UpdateLevelStat();
 
                 AnalyticsManager.Training(data.metaId, data.level);
-                AnalyticsManager.UseDia(data.PriceJewel, AnalyticsManager.DIA_CAT_USE.TRAINING);
             }
         }
         else

@@ -31,7 +31,11 @@ public class UITreasureContent : TabContent
         dataList = GameObjectSingleton<DataManager>.Instance.TreasureLiveDatas;
         dataList.Sort((TreasureLiveData d1, TreasureLiveData d2) => { return d1.MetaData.grade.CompareTo(d2.MetaData.grade); });
 
-        var listContainer = scrollRect.content.gameObject.AddComponent<UEListContainer>();
+        var listContainer = scrollRect.content.gameObject.GetComponent<UEListContainer>();
+        if (listContainer == null)
+        {
+            listContainer = scrollRect.content.gameObject.AddComponent<UEListContainer>();
+        }
         listContainer.ClearList();
         listContainer.InitListData(itemPrefab, dataList.Count, 1, 10f, scrollRect, new UEListContainer.OnUpdateItem((int index, UEListComponent item) =>
         {

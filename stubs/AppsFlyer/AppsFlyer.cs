@@ -1,7 +1,8 @@
-// Stand-in for the AppsFlyer Unity plugin's global AppsFlyer class: prints each call.
+// Stand-in for the AppsFlyer Unity plugin's global AppsFlyer class: prints each call and answers an organic install.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 public static class AppsFlyer
 {
@@ -23,6 +24,13 @@ public static class AppsFlyer
     public static void loadConversionData(string callbackObject)
     {
         Console.WriteLine("[AppsFlyer] loadConversionData " + callbackObject);
+        foreach (MonoBehaviour mono in PlayerLoop.behaviours.ToArray())
+        {
+            if (mono.name == callbackObject && !mono.destroyed)
+            {
+                PlayerLoop.Send(mono, "didReceiveConversionData", "{\"af_status\":\"Organic\",\"is_first_launch\":\"true\"}");
+            }
+        }
     }
 
     public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)

@@ -11,12 +11,11 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 
 const int WinPoint = 10;
-const int LossPoint = 2;
+const int LossPoint = 3;
 const int MatchCount = 5;
 string[] serverKeys = { "uid", "rank", "rankStage", "created", "lastLogin", "rewards" };
 string version = Environment.GetEnvironmentVariable("GAME_SERVER_VERSION") ?? "1.0.0";
 string couponSecret = Environment.GetEnvironmentVariable("GAME_COUPON_SECRET") ?? "YOUR_COUPON_SECRET";
-long season = long.Parse(Environment.GetEnvironmentVariable("GAME_PVP_SEASON_SECONDS") ?? "86400");
 string[] blocked = (Environment.GetEnvironmentVariable("GAME_BLOCKED_UIDS") ?? "").Split(',');
 
 object gate = new object();
@@ -189,9 +188,14 @@ long Now()
     return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 }
 
+long Season()
+{
+    return long.Parse(Environment.GetEnvironmentVariable("GAME_PVP_SEASON_SECONDS") ?? "86400");
+}
+
 long Period()
 {
-    return DateTimeOffset.UtcNow.ToUnixTimeSeconds() / season;
+    return DateTimeOffset.UtcNow.ToUnixTimeSeconds() / Season();
 }
 
 bool Flag(string name)
@@ -224,7 +228,7 @@ JsonObject Mine(string uid)
     long period = Period();
     if (settled[uid] < period)
     {
-        string date = DateTimeOffset.FromUnixTimeSeconds((period - 1) * season).UtcDateTime.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+        string date = DateTimeOffset.FromUnixTimeSeconds((period - 1) * Season()).UtcDateTime.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
         user["rewards"].AsArray().Insert(0, new JsonObject { ["rewardDate"] = date, ["rewarded"] = false, ["rank"] = Ranked("bp").IndexOf(user) + 1 });
         settled[uid] = period;
     }

@@ -80,6 +80,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             loaded = true;
+            Console.WriteLine("[AdMob] interstitial loaded");
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
@@ -125,6 +126,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             loaded = true;
+            Console.WriteLine("[AdMob] rewarded video loaded");
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 

@@ -17,6 +17,9 @@ namespace GooglePlayGames
         internal readonly PlayGamesLocalUser localUser = new PlayGamesLocalUser();
         readonly SavedGameClient savedGame = new SavedGameClient();
 
+        // Only tests may set it: the player declines the Play Games sign-in.
+        internal static bool SignInRefused;
+
         public static bool DebugLogEnabled { get; set; }
 
         public static PlayGamesPlatform Instance
@@ -109,12 +112,17 @@ namespace GooglePlayGames
             get { return Environment.UserName; }
         }
 
-        public bool authenticated { get; private set; }
+        bool signedIn;
+
+        public bool authenticated
+        {
+            get { return signedIn && !PlayGamesPlatform.SignInRefused; }
+        }
 
         public void Authenticate(Action<bool> callback)
         {
-            authenticated = true;
-            callback?.Invoke(true);
+            signedIn = !PlayGamesPlatform.SignInRefused;
+            callback?.Invoke(signedIn);
         }
     }
 

@@ -8,10 +8,11 @@ namespace UnityEngine
     public class Application
     {
         internal static bool quitRequested;
+        internal static bool offline;
 
         public static bool isEditor => false;
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability => offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static string identifier => "com.example.standin";
         public static int targetFrameRate { get; set; } = -1;

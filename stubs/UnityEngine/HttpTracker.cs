@@ -40,7 +40,10 @@ namespace UnityEngine
             }
             else if (e.EventName == "RequestStop")
             {
-                Interlocked.Decrement(ref inFlight);
+                if (Interlocked.Decrement(ref inFlight) < 0)
+                {
+                    Interlocked.Exchange(ref inFlight, 0);
+                }
                 Interlocked.Exchange(ref finished, 1);
             }
         }

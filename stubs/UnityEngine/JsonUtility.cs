@@ -13,7 +13,6 @@ namespace UnityEngine
         private static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly() };
 
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
-        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, settings);
 
         private sealed class FieldsOnly : DefaultContractResolver
         {

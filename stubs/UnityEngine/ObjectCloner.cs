@@ -131,7 +131,10 @@ namespace UnityEngine
                 map[value] = copy;
                 foreach (object item in list)
                 {
-                    copy.Add(Copy(item, map));
+                    if (!(item is Delegate))
+                    {
+                        copy.Add(Copy(item, map));
+                    }
                 }
                 return copy;
             }

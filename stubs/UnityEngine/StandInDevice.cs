@@ -132,6 +132,7 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Input.Clear();
             Application.quitRequested = false;
+            Application.offline = false;
         }
 
         private static IEnumerable<T> Active<T>()

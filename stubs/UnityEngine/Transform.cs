@@ -18,6 +18,7 @@ namespace UnityEngine
         {
             Vector3 pos = position, scale = LossyScale;
             Quaternion rot = rotation;
+            bool wasActive = owner.activeInHierarchy;
             if (parentTransform != null)
             {
                 parentTransform.children.Remove(this);
@@ -39,6 +40,10 @@ namespace UnityEngine
             rotation = rot;
             Vector3 ps = parent == null ? Vector3.one : parent.LossyScale;
             localScl = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+            if (wasActive != owner.activeInHierarchy)
+            {
+                PlayerLoop.ActivationChanged(owner, !wasActive);
+            }
         }
 
         public Vector3 localPosition

@@ -14,13 +14,13 @@ public class BigNumberTests
         HeroLiveData hero = new HeroLiveData(1, 10001);
         hero.SetCostMetaData(new HeroCostMetaData { sLvPrice = 100, incresePrice = 2f });
         BigNumber price = hero.GetNextLevelTotalPrice(2);
-        Assert.Equal(new BigNumber(700), price);
+        Assert.Equal(new BigNumber(300), price);
         Assert.True(user.Gold >= price);
         user.Gold -= price;
 
         UserData loaded = JsonHelper.ToJson(user).FromJson<UserData>();
-        Assert.Equal(new BigNumber(800), loaded.Gold);
-        Assert.False(loaded.Gold >= 1000);
+        Assert.Equal(new BigNumber(1200), loaded.Gold);
+        Assert.False(loaded.Gold >= 1500);
 
         loaded.AddGold(new BigNumber(2.5e16) * 2);
         UserData reloaded = JsonHelper.FromJson<UserData>(JsonHelper.ToJson(loaded));

@@ -10,7 +10,6 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // The engine stand-in's rules the game rests on: coroutines under a time scale, Instantiate, scene loads, PlayerPrefs.
-[Collection("Engine")]
 public class EngineTests : IDisposable
 {
     private class Chain : MonoBehaviour
@@ -38,6 +37,7 @@ public class EngineTests : IDisposable
         }
     }
 
+#pragma warning disable CS0649 // set by the engine's placeholders
     private class Node : MonoBehaviour
     {
         public GameObject child;
@@ -45,6 +45,7 @@ public class EngineTests : IDisposable
         public Node outside;
         public List<Node> nodes;
     }
+#pragma warning restore CS0649
 
     private class Marker : MonoBehaviour
     {

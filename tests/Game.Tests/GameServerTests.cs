@@ -104,7 +104,7 @@ public class GameServerTests
         Assert.Equal("finished", result.status);
         Assert.True(result.users.Find(u => u.uid == b).win);
         Assert.Equal(10, result.users.Find(u => u.uid == b).bp);
-        Assert.Equal(7, result.users.Find(u => u.uid == a).bp);
+        Assert.Equal(8, result.users.Find(u => u.uid == a).bp);
         Assert.True(result.users.Find(u => u.uid == b).rank < result.users.Find(u => u.uid == a).rank);
         Assert.Equal((false, "400"), Run(done => RestApi.Post(Api("pvp/battles/" + battle.id), tokenB, winner, done)));
 
