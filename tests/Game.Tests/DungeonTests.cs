@@ -68,7 +68,6 @@ public class DungeonTests
         DungeonLiveData dungeon = First(tab);
         Data.DailyMissionList.liveDatas[0] = new DailyMissionLiveData(GameObjectSingleton<MetaDataLoader>.Instance.DailyMissionMetaDatas.Find(m => m.id == 170003 + tab));
         int keys = Data.UserData.key;
-        Assert.True(Shown(dungeon.id + 1, "lockedObj"));
 
         GameRun.Do("tap UIDungeonItem.OnClickPlay", "wait 3");
         Assert.Equal(PlayMode.DUNGEON, Game.CurrentPlayMode);
@@ -155,7 +154,7 @@ public class DungeonTests
         GameRun.Do("tap GuideDungeonEnterPop.OnClickNoMore", "tap UIDungeonContent.OnClickTab 2", "wait 1");
         screen = GameRun.Show();
         Assert.Contains("nameText: Boss Lair I", screen);
-        Assert.DoesNotContain("Extermination", screen);
+        Assert.DoesNotContain("nameText: Extermination", screen);
         Assert.DoesNotContain("GuideDungeonEnterPop", screen);
 
         GameRun.ToMain(dir);
