@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,23 @@ public class SettingsTests
 
     private static bool Active(object owner, string field) =>
         ((GameObject)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner)).activeSelf;
+
+    // The app quits as the start quits at the end of its input; returns what that printed.
+    private static string Quit()
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            StandInDevice.Quit();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
 
     // Yes on the popup's question, then its answer.
     private static string Answer(string tap) => GameRun.Do(tap, "wait 1", "tap MessagePop.OnClickButton1", "wait 1");
@@ -28,7 +46,7 @@ public class SettingsTests
         Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
         GameRun.Do("tap SettingPop.OnNotificaiton false");
 
-        StandInDevice.Quit();
+        Assert.DoesNotContain("[Notifications]", Quit());
         GameRun.Boot(dir);
         SettingData saved = Data.ConfigData;
         Assert.True(!saved.soundOnOff && !saved.sfxOnOff && saved.keepScreenOn && !saved.useNotificaiton);
@@ -47,7 +65,7 @@ public class SettingsTests
         Assert.Contains("SettingPop(Clone)/titleText: 설정\n", screen);
         Assert.Contains("UIMain/top/firstRebirthText: 첫 환생 보너스\n", screen);
 
-        StandInDevice.Quit();
+        Quit();
         GameRun.ToMain(dir);
         Assert.Contains("UIMain/top/titleText: 초록 들판\n", GameRun.Show());
         GameRun.Do("tap UITop.OnClickSetting", "wait 1", "tap SettingPop.OnClickLanguageEN true");
@@ -74,10 +92,7 @@ public class SettingsTests
         Assert.Equal(10, Data.UserData.key);
         Assert.Equal(1L, Data.QuestLiveDatas[0].level);
         Assert.Equal(10, NetworkManager.User.key);
-
-        StandInDevice.Quit();
-        GameRun.Boot(dir);
-        Assert.Equal(1L, Data.QuestLiveDatas[0].level);
+        Assert.Contains("{\"id\":80001,\"level\":1,", PlayerPrefs.GetString("QuestLiveData", ""));
     }
 
     [Fact]
@@ -127,7 +142,7 @@ public class SettingsTests
         string screen = GameRun.Show();
         Assert.DoesNotContain("GuideAttributePop", screen);
         Assert.Contains("GuideRebirthPop(Clone)/descText: " + Text(Localize.MSG_REBIRTH_LV_LOW), screen);
-        Assert.Matches("UIMain/guide/prefab\\(Clone\\): \\S", screen);
+        Assert.Contains(GameObjectSingleton<MetaDataLoader>.Instance.GuideDatas, g => screen.Contains("UIMain/guide/prefab(Clone): " + g.en + "\n"));
     }
 
     [Fact]
@@ -144,5 +159,79 @@ public class SettingsTests
         GameRun.Do("tap UITabContents.OnClickTab 6", "wait 1");
         Assert.False(Active(tabs, "shopNewObj"));
         Assert.True(Data.UserData.showQuestTap && Data.UserData.showNewPackage);
+        GameRun.Do("tap UITabContents.OnClickTab 2", "wait 1");
+        Assert.Contains("GuideDungeonEnterPop(Clone)/contentText: " + Text(Localize.MSG_GUIDE_DUNGEON), GameRun.Show());
+    }
+
+    [Fact]
+    public void BackgroundAdPausesTheGameReservingNotificationsThatResumeCancels()
+    {
+        GameRun.ToMain();
+        Assert.Contains("Organic", GameObjectSingleton<AppsFlyerManager>.Instance.conversionData);
+        string log = GameRun.Do("tap UIDailyMission.OnClickReset", "wait 1");
+        Assert.Contains("Analytics.CustomEvent ShowAD", log);
+        Assert.Contains("[AppsFlyer] trackRichEvent ca_ad_rv_completed", log);
+        int reserved = log.IndexOf("[Notifications] SendCustom 2 in 03:00:00"), cancelled = log.IndexOf("[Notifications] CancelAll");
+        Assert.True(reserved >= 0 && cancelled > reserved);
+        Assert.Contains("[AdMob] rewarded video loaded", log.Substring(log.IndexOf("[AdMob] showing an ad")));
+        Assert.Equal(1, Data.UserData.rewardAd);
+        Assert.Contains("[Notifications] SendCustom 2 in 2.00:00:00", Quit());
+    }
+
+    [Fact]
+    public void ConversionDataOfANonOrganicInstallIsReportedOnTheVisit()
+    {
+        GameRun.Boot();
+        GameObjectSingleton<AppsFlyerManager>.Instance.didReceiveConversionData("{\"af_status\":\"Non-organic\"}");
+        Assert.Contains("user_visit isOrganic=False", GameRun.Do("tap UISplash.OnClickStart"));
+    }
+
+    [Fact]
+    public void CloudSaveFailsSignedOutAndAsksForTheNetworkOffline()
+    {
+        string dir = GameRun.ToMain();
+        GameRun.Do("tap UITop.OnClickSetting", "wait 1");
+        PlayGamesPlatform.SignInRefused = true;
+        try
+        {
+            Answer("tap SettingPop.OnClickSave");
+        }
+        finally
+        {
+            PlayGamesPlatform.SignInRefused = false;
+        }
+        Assert.Contains("messageText: " + Text(Localize.MSG_DATA_SAVE_FAIL), GameRun.Show());
+        Application.offline = true;
+        GameRun.Do("tap MessagePop.OnClickButton1", "tap SettingPop.OnClickSave", "wait 1");
+        Assert.Contains("messageText: " + Text(Localize.MSG_CHECK_NETWORK), GameRun.Show());
+        Assert.False(File.Exists(Path.Combine(dir, "savedgames", "WH_SAVE")));
+    }
+
+    [Fact]
+    public void RebirthGuideOpensByItselfAtTheRebirthStageOnlyBeforeTheFirstRebirth()
+    {
+        GameRun.ToMain();
+        Data.UserData.stage = 9;
+        GameObjectSingleton<GameManager>.Instance.MoveToNextTheme();
+        GameRun.Do("wait 2");
+        Assert.Contains("GuideRebirthPop(Clone)/titleText", GameRun.Show());
+        GameRun.Do("tap GuideRebirthPop.OnClickOkay", "wait 1");
+        Data.UserData.rebirthCount = 1;
+        Data.UserData.stage = 9;
+        GameObjectSingleton<GameManager>.Instance.MoveToNextTheme();
+        GameRun.Do("wait 2");
+        Assert.DoesNotContain("GuideRebirthPop", GameRun.Show());
+    }
+
+    [Fact]
+    public void BattleTabStaysShutBelowItsStageAndTheOpenTabIsNotReopened()
+    {
+        GameRun.ToMain();
+        GameRun.Do("tap UITabContents.OnClickTab 3", "wait 1");
+        Assert.Contains("messageText: " + string.Format(Text(Localize.MSG_BATTLE_BAN_STAGE), 10), GameRun.Show());
+        Assert.Contains("UIHeroContent/", GameRun.Show());
+        string log = GameRun.Do("tap MessagePop.OnClickButton1", "tap UITabContents.OnClickTab 0");
+        Assert.Contains("button_disabled", log);
+        Assert.DoesNotContain("open_tab", log);
     }
 }
