@@ -20,6 +20,9 @@ public class ShopTests
     {
         typeof(PurchaseManager).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         GameRun.ToMain();
+        // Today's missions are done, so no mission reward lands in the middle of a purchase.
+        Data.DailyMissionList.liveDatas.ForEach(m => m.clear = true);
+        Data.DailyMissionList.allClearRewarded = true;
     }
 
     private static string Paid(params string[] commands)
