@@ -10,9 +10,15 @@ namespace UnityEngine
 {
     public class JsonUtility
     {
-        private static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly() };
+        private static readonly JsonSerializerSettings settings = new JsonSerializerSettings
+        {
+            ContractResolver = new FieldsOnly(),
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+        };
 
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
+
+        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, settings);
 
         private sealed class FieldsOnly : DefaultContractResolver
         {
