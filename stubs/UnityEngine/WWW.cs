@@ -21,17 +21,14 @@ namespace UnityEngine
             {
                 using HttpResponseMessage response = await client.GetAsync(url).ConfigureAwait(false);
                 text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                error = response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 text = "";
-                error = e.Message;
             }
         }
 
         public string text { get; private set; } = "";
-        public string error { get; private set; }
         public bool isDone => request.IsCompleted;
         public override bool keepWaiting => !isDone;
     }
