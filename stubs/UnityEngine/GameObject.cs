@@ -14,10 +14,6 @@ namespace UnityEngine
         internal bool placeholder;
         internal int placeholderDepth;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;

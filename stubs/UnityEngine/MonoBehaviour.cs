@@ -9,8 +9,6 @@ namespace UnityEngine
         internal bool started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutines(this, routine, null);
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutines(this, null, routine);
-        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, null, null);
+        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this);
     }
 }

@@ -133,7 +133,7 @@ namespace UnityEngine
                         {
                             Send(mono, "OnDisable");
                         }
-                        StopCoroutines(mono, null, null);
+                        StopCoroutines(mono);
                     }
                 }
             }
@@ -203,11 +203,11 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine co, IEnumerator routine)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines.ToArray())
             {
-                if (c.owner == (object)owner && (co == null && routine == null || c == (object)co || c.routine == routine))
+                if (c.owner == (object)owner)
                 {
                     Finish(c);
                 }
@@ -399,7 +399,7 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mono)
             {
-                StopCoroutines(mono, null, null);
+                StopCoroutines(mono);
                 if (mono.awoken && !mono.destroyed)
                 {
                     Send(mono, "OnDestroy");

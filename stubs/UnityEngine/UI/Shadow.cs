@@ -9,10 +9,6 @@ namespace UnityEngine.UI
         [SerializeField] private Vector2 m_EffectDistance = new Vector2(1f, -1f);
         [SerializeField] private bool m_UseGraphicAlpha = true;
 
-        protected Shadow()
-        {
-        }
-
         public Color effectColor { get => m_EffectColor; set => m_EffectColor = value; }
         public Vector2 effectDistance { get => m_EffectDistance; set => m_EffectDistance = value; }
 
