@@ -95,7 +95,7 @@ public class PvpTests
         OpenBattleTab();
         int points = User.battleP;
 
-        string ask = GameRun.Do("tap UIBattleUserItem#1.OnClickChallenge", "wait 5", "tap UIBattleInfo.OnClickExit", "wait 1", "show");
+        string ask = GameRun.Do("tap UIBattleUserItem#1.OnClickChallenge", "wait 2", "tap UIBattleInfo.OnClickExit", "wait 0.5", "show");
         string after = GameRun.Do("tap MessagePop.OnClickButton1", "wait 5", "show");
 
         Assert.Contains("messageText: Leave the battle? It counts as used.", ask);
