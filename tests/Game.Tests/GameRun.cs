@@ -26,6 +26,8 @@ public static class GameRun
     public static string Boot(string dataDir = null)
     {
         StandInDevice.Reset();
+        // A new run of the app: the store that PurchaseManager keeps in a static field belonged to the last run.
+        typeof(PurchaseManager).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         dataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Environment.SetEnvironmentVariable("GAME_API_URL", ServerUrl + "/api");
@@ -42,6 +44,14 @@ public static class GameRun
         dataDir = Boot(dataDir);
         Do("tap UISplash.OnClickStart", "wait 3", "tap UIIntro.OnClickSkip", "wait 5");
         return dataDir;
+    }
+
+    // Counts today's missions done, so that no mission reward lands in the middle of a job's payment.
+    public static void FinishTodaysMissions()
+    {
+        DailyMissionList missions = GameObjectSingleton<DataManager>.Instance.DailyMissionList;
+        missions.liveDatas.ForEach(m => m.clear = true);
+        missions.allClearRewarded = true;
     }
 
     // Runs device commands as the start reads them; returns what they printed.

@@ -20,8 +20,7 @@ public class HeroTests
     private static void Start(params int[] resting)
     {
         GameRun.ToMain();
-        Data.DailyMissionList.liveDatas.ForEach(m => m.clear = true);
-        Data.DailyMissionList.allClearRewarded = true;
+        GameRun.FinishTodaysMissions();
         foreach (int metaId in resting)
         {
             Hero(metaId).state = HeroState.NONE;

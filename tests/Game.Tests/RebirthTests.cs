@@ -24,8 +24,7 @@ public class RebirthTests
         string dataDir = GameRun.Boot();
         Data.UserData.stage = stage;
         Data.UserData.dia = dia;
-        Data.DailyMissionList.liveDatas.ForEach(m => m.clear = true);
-        Data.DailyMissionList.allClearRewarded = true;
+        GameRun.FinishTodaysMissions();
         GameRun.Do("tap UISplash.OnClickStart", "wait 3", "tap UIIntro.OnClickSkip", "wait 5");
         return dataDir;
     }

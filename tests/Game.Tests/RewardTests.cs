@@ -17,8 +17,7 @@ public class RewardTests
     private static string Start(params int[] missions)
     {
         string dataDir = GameRun.ToMain();
-        Data.DailyMissionList.liveDatas.ForEach(m => m.clear = true);
-        Data.DailyMissionList.allClearRewarded = true;
+        GameRun.FinishTodaysMissions();
         if (missions.Length > 0)
         {
             Missions(missions);

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -15,14 +14,10 @@ public class ShopTests
 
     private static void ShopTab(int tab) => GameRun.Do("tap UITabContents.OnClickTab 6", "tap UIShopContent.OnClickTab " + tab, "wait 1");
 
-    // A new run of the app: the store that PurchaseManager keeps in a static field belonged to the last run.
     private static void ToMain()
     {
-        typeof(PurchaseManager).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         GameRun.ToMain();
-        // Today's missions are done, so no mission reward lands in the middle of a purchase.
-        Data.DailyMissionList.liveDatas.ForEach(m => m.clear = true);
-        Data.DailyMissionList.allClearRewarded = true;
+        GameRun.FinishTodaysMissions();
     }
 
     private static string Paid(params string[] commands)
