@@ -15,6 +15,11 @@ public class UIMain : GameObjectSingleton<UIMain>
     [SerializeField] private UITabContents tabContents;
     [SerializeField] private CanvasGroup themeBlind;
 
+    protected void Start()
+    {
+        UpdateLocalizeText();
+    }
+
     /// <summary>
     /// Fades the blind in over the screen and returns how long that takes.
     /// </summary>

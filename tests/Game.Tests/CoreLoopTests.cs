@@ -109,6 +109,7 @@ public class CoreLoopTests
         Assert.Equal(999, Saved<UserData>().stage);
         GameRun.Do("wait 2");
         Assert.Contains("stageText: STAGE - 999", GameRun.Show());
+        Assert.Contains("titleText: " + Text(Localize.GAME_THEME_04), GameRun.Show());
     }
 
     [Fact]

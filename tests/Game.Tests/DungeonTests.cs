@@ -150,6 +150,7 @@ public class DungeonTests
         string screen = GameRun.Show();
         Assert.Contains("GuideDungeonEnterPop(Clone)/contentText: " + Text(Localize.MSG_GUIDE_DUNGEON), screen);
         Assert.Contains("nameText: Extermination I", screen);
+        Assert.Contains("dungeon01TabEnableText: Extermination", screen);
 
         GameRun.Do("tap GuideDungeonEnterPop.OnClickNoMore", "tap UIDungeonContent.OnClickTab 2", "wait 1");
         screen = GameRun.Show();

@@ -48,9 +48,16 @@ public class HeroTests
     {
         Start(10121);
         GameRun.Do("tap UIHeroItem.OnClick", "wait 1");
-        Assert.Contains("heroDetail/restText", GameRun.Show());
+        string screen = GameRun.Show();
+        Assert.Contains("heroDetail/restButton/restText", screen);
+        Assert.DoesNotContain("moveToBattleText", screen);
+        Assert.Contains("heroDetail/skillItems0/levelText: 25", screen);
         GameRun.Do("tap UIHeroDetail.OnClickClose", "tap UIHeroContent.OnClickTab 1", "tap UIHeroAllItem.OnClick", "wait 1");
-        Assert.Contains("heroDetail/nameText: Archer", GameRun.Show());
+        screen = GameRun.Show();
+        Assert.Contains("heroDetail/nameText: Archer", screen);
+        Assert.Contains("heroDetail/moveToBattleButton/moveToBattleText", screen);
+        Assert.Contains("UIHeroAllItem(Clone)/moveToBattleBtn/moveToBattleText", screen);
+        Assert.DoesNotContain("restText", screen);
         GameRun.Do("tap UIHeroDetail.OnClickClose", "wait 1");
         Assert.DoesNotContain("heroDetail", GameRun.Show());
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -87,6 +88,8 @@ public class RebirthTests
         string screen = GameRun.Show();
         Assert.Contains("levelText: LV 2", screen);
         Assert.Equal(Data.TreasureLiveDatas.Count, Count(screen, "UITreasureItem(Clone)/nameText"));
+        Assert.Equal(Data.TreasureLiveDatas.Count - 1, Count(screen, "buyBtn/buyText"));
+        Assert.Equal(2, Regex.Matches(screen, "gemStatus/gem0\\dText: 45\n").Count);
         Assert.Equal(2, Saved<TreasureLiveData>().Find(t => t.id == bought.id).level);
         Assert.Equal(new[] { 45, 45 }, SavedUser().gemList.FindAll(g => g.amount < 50).ConvertAll(g => g.amount));
     }

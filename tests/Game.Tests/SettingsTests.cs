@@ -63,7 +63,7 @@ public class SettingsTests
         GameRun.Do("tap UITop.OnClickSetting", "wait 1", "tap SettingPop.OnClickLanguageKR true");
         string screen = GameRun.Show();
         Assert.Contains("SettingPop(Clone)/titleText: 설정\n", screen);
-        Assert.Contains("UIMain/top/firstRebirthText: 첫 환생 보너스\n", screen);
+        Assert.Contains("UIMain/top/firstRebirthObj/firstRebirthText: 첫 환생 보너스\n", screen);
 
         Quit();
         GameRun.ToMain(dir);

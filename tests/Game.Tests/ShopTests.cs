@@ -38,8 +38,13 @@ public class ShopTests
     {
         ToMain();
         ShopTab(1);
-        Assert.Contains("packageTab/packageShopItems0/nameText: Special Package", GameRun.Show());
-        Assert.DoesNotContain("buffTab/", GameRun.Show());
+        string screen = GameRun.Show();
+        Assert.Contains("packageTab/packageShopItems0/nameText: Special Package", screen);
+        Assert.Contains("packageShopItems0/priceButton/priceButtonText", screen);
+        Assert.DoesNotContain("doneButtonText", screen);
+        Assert.Contains("shop02TabEnableText: Packages", screen);
+        Assert.DoesNotContain("buffTab/", screen);
+        Assert.DoesNotContain("reaminTimeText", screen);
 
         Environment.SetEnvironmentVariable("GAME_SALE_ENABLE", "false");
         string log;
@@ -53,7 +58,7 @@ public class ShopTests
         }
         Assert.Contains("user_visit", log);
         Assert.False(Data.IsShopEvent);
-        string screen = GameRun.Show();
+        screen = GameRun.Show();
         Assert.Contains("diaTab/diaShopItems0/contentText: 100\n", screen);
         Assert.DoesNotContain("packageTab/", screen);
     }
