@@ -191,6 +191,7 @@ public class GameManager : GameObjectSingleton<GameManager> {
 				string localino = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_NO);
 				MessagePop.ShowPopup(localici, localico, localiyes, () => {
 					GameObjectSingleton<GameManager>.Instance.PlayTheme();
+					GameObjectSingleton<GameManager>.Instance.DungeonAutoPlay = false;
 				}, localino);
 			}
 			else if(!UEPopup.HasPopup) {

@@ -67,7 +67,7 @@ public class HeroLiveData {
 		get {
 			if (currentPrice == (BigNumber)0) {
 				currentPrice = (BigNumber)costMetaData.sLvPrice;
-				currentPrice = GetNextLevelPrice(level);
+				currentPrice = GetNextLevelPrice(level - 1);
 			}
 
 			return currentPrice;

@@ -202,6 +202,7 @@ public class UIBuffShopItem : UEListComponent
             if (GameObjectSingleton<DataManager>.Instance.PurchaseUsingDia(buffShopData.price))
             {
                 GameObjectSingleton<DataManager>.Instance.SpeedBuffData.SetBuff((int)this.buffShopData.gameSpeed);
+                GameObjectSingleton<DataManager>.Instance.SaveUserData();
 
                 AnalyticsManager.UseDia(this.buffShopData.price, AnalyticsManager.DIA_CAT_USE.SPEED_BUFF);
 

@@ -90,11 +90,11 @@ public class UIHeroItem : UEListComponent
             return;
         }
 
-        if (GameObjectSingleton<DataManager>.Instance.UserData.Gold >= data.CurrentPrice)
+        if (GameObjectSingleton<DataManager>.Instance.UserData.Gold >= GameObjectSingleton<DataManager>.Instance.GetHeroPrice(data))
         {
             // 金足りてる
             // 金を使う
-            GameObjectSingleton<DataManager>.Instance.UserData.Gold -= data.CurrentPrice;
+            GameObjectSingleton<DataManager>.Instance.UserData.Gold -= GameObjectSingleton<DataManager>.Instance.GetHeroPrice(data);
 
             // ------------------------------------------------------------------------
             // レベルアップ
@@ -232,8 +232,8 @@ public class UIHeroItem : UEListComponent
                                 // 슬롯 추가해주기
                                 GameObjectSingleton<DataManager>.Instance.UserData.heroSlotCount++;
                                 GameObjectSingleton<DataManager>.Instance.SaveUserData();
-                                UIHeroContent.Instance.RefreshBattleList();
                                 AnalyticsManager.UseDia(slotBuyPrice, AnalyticsManager.DIA_CAT_USE.BUY_HERO_SLOT);
+                                UIHeroContent.Instance.RefreshBattleList();
                             }
                         }
                     }, btnNo);
@@ -340,7 +340,7 @@ public class UIHeroItem : UEListComponent
         this.price10xText.text = this.multi10Price.ToString(1);
         this.price100xText.text = this.multi100Price.ToString(1);
 
-        this.upgrade1BtnDisabled.enabled = GameObjectSingleton<DataManager>.Instance.UserData.Gold < this.data.CurrentPrice;
+        this.upgrade1BtnDisabled.enabled = GameObjectSingleton<DataManager>.Instance.UserData.Gold < GameObjectSingleton<DataManager>.Instance.GetHeroPrice(this.data);
         this.upgrade10BtnDisabled.enabled = GameObjectSingleton<DataManager>.Instance.UserData.Gold < this.multi10Price;
         this.upgrade100BtnDisabled.enabled = GameObjectSingleton<DataManager>.Instance.UserData.Gold < this.multi100Price;
 

@@ -67,7 +67,7 @@ public class UIHeroShopItem : UEListComponent
 
                 UIShopContent.Instance.RefreshHeroList();
 
-                AnalyticsManager.PurchaseHero(data.MetaData.id);
+                AnalyticsManager.PurchaseHero(newHeroData.metaId);
                 AnalyticsManager.UseDia(price, AnalyticsManager.DIA_CAT_USE.BUY_HERO);
 
                 GameObjectSingleton<NetworkManager>.Instance.UpdateNetworkUser(false, updated =>
@@ -113,7 +113,7 @@ public class UIHeroShopItem : UEListComponent
 
             UIShopContent.Instance.RefreshHeroList();
 
-            AnalyticsManager.PurchaseHero(data.MetaData.id);
+            AnalyticsManager.PurchaseHero(newHeroData.metaId);
 
             GameObjectSingleton<NetworkManager>.Instance.UpdateNetworkUser();
 

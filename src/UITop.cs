@@ -209,6 +209,7 @@ public class UITop : MonoBehaviour
 			() =>
 			{
 				GameObjectSingleton<GameManager>.Instance.PlayTheme();
+				GameObjectSingleton<GameManager>.Instance.DungeonAutoPlay = false;
 			}, cancelMsg, null);
 		}
 	}

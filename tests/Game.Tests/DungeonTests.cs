@@ -105,8 +105,11 @@ public class DungeonTests
         Assert.True(Saved().First(d => d.id == dungeon.id + 1).locked);
     }
 
-    [Fact]
-    public void AutoRepeatSpendsAKeyAndEntersAgainUntilExit()
+    [Theory]
+    [InlineData("tap DungeonResultPop.OnClickExit")]
+    [InlineData("tap UITop.OnClickDungeonBack", "tap MessagePop.OnClickButton1")]
+    [InlineData("key Escape", "tap MessagePop.OnClickButton1")]
+    public void AutoRepeatSpendsAKeyAndEntersAgainUntilLeft(params string[] leave)
     {
         Open(0, 50);
         GameRun.Do("tap UIDungeonItem.OnClickPlay", "wait 3", "tap UITop.OnClickDungeonAutoOnOff true");
@@ -120,7 +123,8 @@ public class DungeonTests
         Assert.DoesNotContain("DungeonResultPop", GameRun.Show());
 
         Assert.Contains("buttonText: " + Text(Localize.COMMON_BTN_EXIT), Result(60));
-        GameRun.Do("tap DungeonResultPop.OnClickExit", "wait 5");
+        GameRun.Do(leave);
+        GameRun.Do("wait 5");
         Assert.False(Game.DungeonAutoPlay);
         Assert.Equal(PlayMode.THEME, Game.CurrentPlayMode);
         Assert.Equal(keys - 1, Data.UserData.key);

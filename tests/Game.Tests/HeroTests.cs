@@ -17,23 +17,29 @@ public class HeroTests
 
     // The main screen with the given heroes resting (the rest stay in the line-up), lists redrawn; today's missions are
     // done, so no mission reward moves the dia.
-    private static void Start(params int[] resting)
+    private static string Start(params int[] resting)
     {
-        GameRun.ToMain();
+        string dataDir = GameRun.ToMain();
         GameRun.FinishTodaysMissions();
         foreach (int metaId in resting)
         {
             Hero(metaId).state = HeroState.NONE;
         }
         UIHeroContent.Instance.Refresh();
+        return dataDir;
     }
 
     [Fact]
     public void LevelUpWithGold()
     {
-        Start();
+        string dataDir = Start();
+        Data.TreasureLiveDatas.Find(t => t.MetaData.heroUpD > 0f).LevelUp();
+        Data.SaveTreasureData();
         Data.UserData.Gold = new BigNumber(1e8);
-        GameRun.Do("tap UIHeroItem.OnClickUpgrade", "wait 1");
+        decimal price = (decimal)Data.GetHeroPrice(Hero(10001));
+        GameRun.Do("tap UIHeroItem.OnClickUpgrade");
+        Assert.Equal(100000000m - price, (decimal)Data.UserData.Gold);
+        GameRun.Do("wait 1");
         HeroLiveData hero = Data.HeroLiveDatas.Find(h => h.level == 2);
         GameRun.Do("tap UIHeroItem.OnClickUpgrade10", "tap UIHeroItem.OnClickUpgrade100", "wait 1");
 
@@ -41,6 +47,9 @@ public class HeroTests
         Assert.Contains("levelText: LV 112", GameRun.Show());
         Assert.Equal(112, SavedHeroes().Find(h => h.id == hero.id).level);
         Assert.True(SavedUser().Gold < new BigNumber(1e8));
+        string nextPrice = hero.CurrentPrice.ToString(1);
+        GameRun.ToMain(dataDir);
+        Assert.Equal(nextPrice, Hero(hero.metaId).CurrentPrice.ToString(1));
     }
 
     [Fact]
@@ -108,7 +117,8 @@ public class HeroTests
     {
         Start(10121);
         Data.UserData.dia = 100;
-        GameRun.Do("tap UIHeroItem#5.OnClickBuy", "wait 1", "tap MessagePop.OnClickButton1", "wait 1");
+        string log = GameRun.Do("tap UIHeroItem#5.OnClickBuy", "wait 1", "tap MessagePop.OnClickButton1", "wait 1");
+        Assert.Contains("\"amount\":100,\"category\":\"BUY_HERO_SLOT\"", log);
         Assert.Equal(6, SavedUser().heroSlotCount);
         Assert.Equal(0, SavedUser().dia);
         Assert.Contains("buySlotPriceText: 200", GameRun.Show());
@@ -145,9 +155,12 @@ public class HeroTests
         Data.UserData.heroP = 50;
         Data.UserData.dia = 1000;
         Data.ShopHeroList.shopHeroes = new List<ShopHero> { ShopHero(10031, false), ShopHero(10431, true) };
-        GameRun.Do("tap UITabContents.OnClickTab 6", "wait 1", "tap UIShopContent.OnClickTab 2", "tap UIHeroShopItem.OnClickHerP", "wait 1");
+        string log = GameRun.Do("tap UITabContents.OnClickTab 6", "wait 1", "tap UIShopContent.OnClickTab 2", "tap UIHeroShopItem.OnClickHerP", "wait 1");
+        Assert.Contains("PurchaseHero {\"uid\"", log);
+        Assert.Contains("\"heroId\":10031}", log);
         Assert.Contains("HeroPop(Clone)/nameText: Scout", GameRun.Show());
-        GameRun.Do("tap HeroPop.OnClickMoveToBattle", "wait 1", "tap UIHeroShopItem.OnClickDia", "wait 1");
+        log = GameRun.Do("tap HeroPop.OnClickMoveToBattle", "wait 1", "tap UIHeroShopItem.OnClickDia", "wait 1");
+        Assert.Contains("\"heroId\":10431}", log);
 
         Assert.Contains("HeroPop(Clone)/nameText: Ranger", GameRun.Show());
         List<HeroLiveData> saved = SavedHeroes();

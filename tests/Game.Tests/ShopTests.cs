@@ -172,11 +172,13 @@ public class ShopTests
         Assert.Equal(1, Saved().rewardAd);
         Assert.Contains("buffShopItems0/contentText: 19:5", GameRun.Show());
 
-        Data.UserData.dia = 50;
-        GameRun.Do("tap UIBuffShopItem#1.OnClickBuy", "wait 1");
+        Data.UserData.dia = 70;
+        GameRun.Do("tap UIBuffShopItem#1.OnClickBuy");
+        Assert.Equal(20, Saved().dia);
+        GameRun.Do("wait 1");
         Assert.Equal(3, Data.SpeedBuffData.speed);
         Assert.Equal(3.8f, Time.timeScale);
-        Assert.Equal(0, Data.UserData.dia);
+        Assert.Equal(20, Data.UserData.dia);
     }
 
     [Fact]
