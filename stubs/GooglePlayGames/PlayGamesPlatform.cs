@@ -17,8 +17,8 @@ namespace GooglePlayGames
         internal readonly PlayGamesLocalUser localUser = new PlayGamesLocalUser();
         readonly SavedGameClient savedGame = new SavedGameClient();
 
-        // Only tests may set it: the player declines the Play Games sign-in.
-        internal static bool SignInRefused;
+        // The player declines the Play Games sign-in: GAME_SIGN_IN=refused, or a test.
+        internal static bool SignInRefused = Environment.GetEnvironmentVariable("GAME_SIGN_IN") == "refused";
 
         public static bool DebugLogEnabled { get; set; }
 

@@ -8,7 +8,7 @@ namespace UnityEngine
     public class Application
     {
         internal static bool quitRequested;
-        internal static bool offline;
+        internal static bool offline = Environment.GetEnvironmentVariable("GAME_OFFLINE") == "true";
 
         public static bool isEditor => false;
         public static RuntimePlatform platform => RuntimePlatform.Android;
