@@ -37,7 +37,9 @@ public class HeroTests
         Data.SaveTreasureData();
         Data.UserData.Gold = new BigNumber(1e8);
         decimal price = (decimal)Data.GetHeroPrice(Hero(10001));
+        Time.timeScale = 0f; // the fight stands still for the tap's frame, so that no kill pays into the gold checked
         GameRun.Do("tap UIHeroItem.OnClickUpgrade");
+        Time.timeScale = 1f;
         Assert.Equal(100000000m - price, (decimal)Data.UserData.Gold);
         GameRun.Do("wait 1");
         HeroLiveData hero = Data.HeroLiveDatas.Find(h => h.level == 2);
