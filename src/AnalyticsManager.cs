@@ -27,7 +27,7 @@ public class AnalyticsManager
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("ca_reward_type", rewardType.ToString());
             parameters.Add("ca_placement_id", placement.ToString());
-            parameters.Add("info_uesr_level", GameObjectSingleton<DataManager>.Instance.UserData.level.ToString());
+            parameters.Add("info_user_level", GameObjectSingleton<DataManager>.Instance.UserData.level.ToString());
             parameters.Add("info_user_acc_login", GameObjectSingleton<DataManager>.Instance.UserData.loginDay.ToString());
             parameters.Add("info_user_date", GameObjectSingleton<DataManager>.Instance.UserData.PastDaySinceJoin().ToString());
             parameters.Add("info_user_stage", GameObjectSingleton<DataManager>.Instance.UserData.stage.ToString());
@@ -40,7 +40,7 @@ public class AnalyticsManager
             parameters.Add("ca_reward_DIA", dia.ToString());
             parameters.Add("ca_reward_KEY", key.ToString());
             parameters.Add("ca_placement_id", placement.ToString());
-            parameters.Add("info_uesr_level", GameObjectSingleton<DataManager>.Instance.UserData.level.ToString());
+            parameters.Add("info_user_level", GameObjectSingleton<DataManager>.Instance.UserData.level.ToString());
             parameters.Add("info_user_acc_login", GameObjectSingleton<DataManager>.Instance.UserData.loginDay.ToString());
             parameters.Add("info_user_date", GameObjectSingleton<DataManager>.Instance.UserData.PastDaySinceJoin().ToString());
             parameters.Add("info_user_stage", GameObjectSingleton<DataManager>.Instance.UserData.stage.ToString());
@@ -49,7 +49,7 @@ public class AnalyticsManager
     }
 
     public static void ExitAd(ADType type, ADRewardType rewardType, ADPlacement placement, bool rewarded) {
-        if (type == ADType.REWARD) {
+        if (type == ADType.REWARD && rewarded) {
             //ca_ad_rv_completed
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add("ca_reward_type", rewardType.ToString());

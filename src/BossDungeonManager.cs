@@ -118,7 +118,7 @@ public class BossDungeonManager : ThemeManager
     {
         StopAllCoroutines();
 
-        int rewardCount = Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax);
+        int rewardCount = Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax + 1);
 
         if(!clear) {
             rewardCount = (int)Mathf.Max(1, rewardCount / 10f);

@@ -77,6 +77,7 @@ public class CameraController : GameObjectSingleton<CameraController>
             return;
 
         targetPosition.x = this.transform.position.x + amountX / 15;
+        targetPosition.x = Mathf.Clamp(targetPosition.x, cameraMinPosX, cameraMaxPosX);
         UpdateSpeed(speed);
     }
 

@@ -609,7 +609,7 @@ public class DataManager : GameObjectSingleton<DataManager>
 			||
 			GameObjectSingleton<GameManager>.Instance.CurrentPlayMode == PlayMode.PVP))
 		{
-			def = (GetHeroForceDef(liveData));
+			def = (liveData.ForceDef);
 		}
 		else
 		{
@@ -1001,12 +1001,12 @@ public class DataManager : GameObjectSingleton<DataManager>
 		if (string.IsNullOrEmpty(GameObjectSingleton<DataManager>.Instance.UserData.uid))
 		{
 			char[] c = new char[5];
-			c[0] = (char)UnityEngine.Random.Range((int)'A', (int)'Z');
-			c[1] = (char)UnityEngine.Random.Range((int)'A', (int)'Z');
-			c[2] = (char)UnityEngine.Random.Range((int)'A', (int)'Z');
-			c[3] = (char)UnityEngine.Random.Range((int)'A', (int)'Z');
-			c[4] = (char)UnityEngine.Random.Range((int)'A', (int)'Z');
-			GameObjectSingleton<DataManager>.Instance.UserData.uid = new string(c) + UnityEngine.Random.Range(10000, 99999) + DateTime.UtcNow.Ticks;;
+			c[0] = (char)UnityEngine.Random.Range((int)'A', (int)'Z' + 1);
+			c[1] = (char)UnityEngine.Random.Range((int)'A', (int)'Z' + 1);
+			c[2] = (char)UnityEngine.Random.Range((int)'A', (int)'Z' + 1);
+			c[3] = (char)UnityEngine.Random.Range((int)'A', (int)'Z' + 1);
+			c[4] = (char)UnityEngine.Random.Range((int)'A', (int)'Z' + 1);
+			GameObjectSingleton<DataManager>.Instance.UserData.uid = new string(c) + UnityEngine.Random.Range(10000, 100000) + DateTime.UtcNow.Ticks;;
 		}
 
 		SaveData(userData);
@@ -1208,7 +1208,7 @@ public class DataManager : GameObjectSingleton<DataManager>
 		string yesTxt = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_YES);
 		string noTxt = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_NO);
 
-		MessagePop.ShowPopup(title, content, yesTxt, () =>
+		ImageMessagePop.DelOnClickButton save = () =>
 		{
 			if (Application.isEditor)
 			{
@@ -1229,7 +1229,9 @@ public class DataManager : GameObjectSingleton<DataManager>
 					if (onComplete != null) onComplete(success);
 				});
 			}
-		}, noTxt, null);
+		};
+		if (skipAsk) save();
+		else MessagePop.ShowPopup(title, content, yesTxt, save, noTxt, () => { if (onComplete != null) onComplete(false); });
 	}
 
 	#endregion

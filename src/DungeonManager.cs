@@ -280,31 +280,31 @@ public class DungeonManager : ThemeManager
             if (liveData.MetaData.reward1 > 0)
             {
                 rewards.Add(new DungeonReward(liveData.MetaData.reward1, 
-                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax)));
+                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax + 1)));
             }
 
             if (liveData.MetaData.reward2 > 0)
             {
                 rewards.Add(new DungeonReward(liveData.MetaData.reward2, 
-                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax)));
+                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax + 1)));
             }
 
             if (liveData.MetaData.reward3 > 0)
             {
                 rewards.Add(new DungeonReward(liveData.MetaData.reward3, 
-                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax)));
+                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax + 1)));
             }
 
             if (liveData.MetaData.reward4 > 0)
             {
                 rewards.Add(new DungeonReward(liveData.MetaData.reward4, 
-                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax)));
+                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax + 1)));
             }
 
             if (liveData.MetaData.reward5 > 0)
             {
                 rewards.Add(new DungeonReward(liveData.MetaData.reward5, 
-                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax)));
+                    Random.Range(liveData.MetaData.rewardMin, liveData.MetaData.rewardMax + 1)));
             }
         }
 

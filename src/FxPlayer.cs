@@ -13,6 +13,7 @@ public class FxPlayer : MonoBehaviour
         {
             skeletonAnimation.AnimationState.Complete += OnComplete;
             skeletonAnimation.initialFlipX = initialFlipX;
+            skeletonAnimation.skeleton.FlipX = initialFlipX;
         }
     }
 

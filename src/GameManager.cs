@@ -183,7 +183,7 @@ public class GameManager : GameObjectSingleton<GameManager> {
 			return;
 		}
 
-		if(Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape)) {
+		if(Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)) {
 			if(GameManager.Instance.CurrentPlayMode == PlayMode.DUNGEON) {
 				string localici = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_NOTICS);
 				string localico = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_BACK_DUNGEON);
@@ -545,7 +545,7 @@ public class GameManager : GameObjectSingleton<GameManager> {
 		{
 			var now = GameManager.Now;
 			var firstTime = new DateTime(now.Year, now.Month, now.Day, 12, 0, 0);
-			if(now.Hour > 12) {
+			if(now.Hour >= 12) {
 				firstTime = firstTime.AddDays(1);
 			}
 			var firstData = new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 1, Delay = TimeSpan.FromTicks(firstTime.Ticks - now.Ticks), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_GOLD_BUFF_START) + " (12~14)", Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Message, LargeIcon = "app_icon" };
@@ -554,19 +554,19 @@ public class GameManager : GameObjectSingleton<GameManager> {
 			}
 
 			var secondTime = new DateTime(now.Year, now.Month, now.Day, 18, 0, 0);
-			if(now.Hour > 18) {
+			if(now.Hour >= 18) {
 				secondTime = secondTime.AddDays(1);
 			}
-			var secondData = new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 1, Delay = TimeSpan.FromTicks(secondTime.Ticks - now.Ticks), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_GOLD_BUFF_START) + " (18~20)", Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Message, LargeIcon = "app_icon" };
+			var secondData = new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 4, Delay = TimeSpan.FromTicks(secondTime.Ticks - now.Ticks), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_GOLD_BUFF_START) + " (18~20)", Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Message, LargeIcon = "app_icon" };
 			if(secondData.Delay.TotalMinutes > 1) {
 				NotificationManager.SendCustom(secondData);
 			}
 
 			var thirdTime = new DateTime(now.Year, now.Month, now.Day, 22, 0, 0);
-			if(now.Hour > 22) {
+			if(now.Hour >= 22) {
 				thirdTime = thirdTime.AddDays(1);
 			}
-			var thirdData = new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 1, Delay = TimeSpan.FromTicks(thirdTime.Ticks - now.Ticks), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_GOLD_BUFF_START) + " (22~24)", Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Message, LargeIcon = "app_icon" };
+			var thirdData = new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 5, Delay = TimeSpan.FromTicks(thirdTime.Ticks - now.Ticks), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_GOLD_BUFF_START) + " (22~24)", Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Message, LargeIcon = "app_icon" };
 			if(thirdData.Delay.TotalMinutes > 1) {
 				NotificationManager.SendCustom(thirdData);
 			}
@@ -574,11 +574,11 @@ public class GameManager : GameObjectSingleton<GameManager> {
 		#endregion 골드 2배 확률
 
         // 2일 경과
-        NotificationManager.SendCustom(new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 2, Delay = TimeSpan.FromDays(2), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_COMEBACK2), Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Message, LargeIcon = "app_icon" });
+        NotificationManager.SendCustom(new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 6, Delay = TimeSpan.FromDays(2), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_COMEBACK2), Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Message, LargeIcon = "app_icon" });
 
 		#region 신규 영웅
 		if(GameObjectSingleton<DataManager>.Instance.ShopHeroList != null) {
-			var data = new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 2, Delay = TimeSpan.FromTicks(GameObjectSingleton<DataManager>.Instance.ShopHeroList.endTime - GameManager.Now.Ticks), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_NEW_HEROES), Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Crown, LargeIcon = "app_icon" };
+			var data = new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 7, Delay = TimeSpan.FromTicks(GameObjectSingleton<DataManager>.Instance.ShopHeroList.endTime - GameManager.Now.Ticks), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_NEW_HEROES), Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Crown, LargeIcon = "app_icon" };
 			if(data.Delay.TotalMinutes > 1) {
 				NotificationManager.SendCustom(data);
 			}

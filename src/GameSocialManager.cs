@@ -91,7 +91,7 @@ public class GameSocialManager : GameObjectSingleton<GameSocialManager>
                 PlayGamesPlatform.Instance.LoadScores(boardID, LeaderboardStart.PlayerCentered, 100,
                     LeaderboardCollection.Public, LeaderboardTimeSpan.Weekly, (LeaderboardScoreData data) =>
                     {
-                        onRankResult(data.PlayerScore.rank);
+                        onRankResult(data.PlayerScore != null ? data.PlayerScore.rank : 0);
                     });
             });
         }
@@ -100,7 +100,7 @@ public class GameSocialManager : GameObjectSingleton<GameSocialManager>
             PlayGamesPlatform.Instance.LoadScores(boardID, LeaderboardStart.PlayerCentered, 100,
                 LeaderboardCollection.Public, LeaderboardTimeSpan.Weekly, (LeaderboardScoreData data) =>
                 {
-                    onRankResult(data.PlayerScore.rank);
+                    onRankResult(data.PlayerScore != null ? data.PlayerScore.rank : 0);
                 });
         }
     }
@@ -140,7 +140,7 @@ public class GameSocialManager : GameObjectSingleton<GameSocialManager>
     public void TakeScreenShot()
     {
         savedImage = new Texture2D(1024, 700);
-        savedImage.ReadPixels(new Rect(0,0, Screen.width, Screen.width / 1024 * 700), 0, 0);
+        savedImage.ReadPixels(new Rect(0,0, Screen.width, Screen.width * 700 / 1024), 0, 0);
     }
 
     protected void Start()

@@ -142,9 +142,10 @@ public class Hero : Character
     public override void SetHeal(BigNumber heal)
     {
         CurrentHP += heal;
-        if (CurrentHP > liveData.Hp)
+        BigNumber maxHp = this.isOpponent ? liveData.ForceHp : DataManager.Instance.GetHeroHp(liveData);
+        if (CurrentHP > maxHp)
         {
-            CurrentHP = liveData.Hp;
+            CurrentHP = maxHp;
         }
         UpdateHpGage(GetHpRate());
     }

@@ -109,7 +109,8 @@ public class HeroLiveData {
 		if (level == 1) {
 			currentPrice = startPrice;
 		} else {
-			currentPrice = GetNextLevelPrice(level);
+			currentPrice = startPrice;
+			currentPrice = GetNextLevelPrice(level - 1);
 		}
 	}
 

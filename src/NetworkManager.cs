@@ -344,7 +344,9 @@ public class NetworkManager : GameObjectSingleton<NetworkManager>
 
         LoadingPop.HidePopup();
 
-        var resultData = JsonUtility.FromJson<NetworkCouponResult>(www.text);
+        var resultData = string.IsNullOrEmpty(www.error) ? JsonUtility.FromJson<NetworkCouponResult>(www.text)
+            : new NetworkCouponResult() { error = new NetworkError() { message = www.error } };
+        www.Dispose();
 
         onResult(resultData);
     }

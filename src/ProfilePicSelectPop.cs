@@ -50,6 +50,7 @@ public class ProfilePicSelectPop : UEPopup
 			GameObjectSingleton<DataManager>.Instance.UserData.hid = selectedId;
 			GameObjectSingleton<NetworkManager>.Instance.UpdateNetworkUser(false, (bool success) =>
 			{
+				if (!success) GameObjectSingleton<DataManager>.Instance.UserData.hid = NetworkManager.User.hid;
 				GameObjectSingleton<UIMain>.Instance.Refresh();
 				profilePop.Refresh();
 				Hide();

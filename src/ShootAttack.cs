@@ -79,7 +79,8 @@ public class ShootAttack : MonoBehaviour
             accumulate += Time.deltaTime;
             t = accumulate / duration;
 
-            arcPoints[2] = (Vector2) target.transform.position + Vector2.up * 0.5f;
+            if (target != null)
+                arcPoints[2] = (Vector2) target.transform.position + Vector2.up * 0.5f;
             var start = Vector2.Lerp(arcPoints[0], arcPoints[1], t);
             var end = Vector2.Lerp(arcPoints[1], arcPoints[2], t);
             projectile.transform.position = Vector2.Lerp(start, end, t);
@@ -126,7 +127,8 @@ public class ShootAttack : MonoBehaviour
             accumulate += Time.deltaTime;
             t = accumulate / duration;
 
-            end = (Vector2) target.transform.position + Vector2.up * 0.5f;
+            if (target != null)
+                end = (Vector2) target.transform.position + Vector2.up * 0.5f;
             projectile.transform.position = Vector2.LerpUnclamped(start, end, t);
 
             yield return new WaitForEndOfFrame();

@@ -237,6 +237,7 @@ public class ThemeManager : MonoBehaviour {
     }
 
     protected void Update() {
+        if (CameraController.Instance == null) return;
         float maxHeroPosX = heroSpawnPositions[0].position.x;
         if (heroes != null && heroes.Count > 0) {
             foreach (Hero hero in heroes) {

@@ -116,7 +116,7 @@ public class UIBattleChallenge : MonoBehaviour
             listContainer.ClearList();
 
         LoadingPop.ShowPopup();
-        GameObjectSingleton<NetworkManager>.Instance.RequestUser(NetworkManager.User.uid, (user) =>
+        GameObjectSingleton<NetworkManager>.Instance.RequestUser(NetworkManager.User != null ? NetworkManager.User.uid : GameObjectSingleton<DataManager>.Instance.UserData.sid, (user) =>
         {
             GameObjectSingleton<NetworkManager>.Instance.RequestMatchingList(refresh, (matchList) =>
             {

@@ -30,6 +30,7 @@ public class UIBattleHeroSlot : MonoBehaviour
     {
         if (data == null)
         {
+            this.data = null;
             content.SetActive(false);
             return;
         }

@@ -128,12 +128,13 @@ public class UIHeroAdvancement : MonoBehaviour
                     GameObjectSingleton<DataManager>.Instance.HeroLiveDatas.Add(liveData);
 
                     GameObjectSingleton<DataManager>.Instance.SaveHeroData();
+                    GameObjectSingleton<DataManager>.Instance.SaveUserData();
                     
                     // 영웅 UI 업데이트
                     UIHeroContent.Instance.HideDetail();
                     UIHeroContent.Instance.RefreshBattleList();
                     UIHeroContent.Instance.RefreshRestList();
-                    ThemeManager.Instance.PulloutHero(ThemeManager.Instance.Heros.Find((h) => { return h.LiveData.metaId == beforeLiveData.metaId; }));
+                    ThemeManager.Instance.PulloutHero(ThemeManager.Instance.Heros.Find((h) => { return h.LiveData == beforeLiveData; }));
 
                     gameObject.SetActive(false);
 
@@ -198,7 +199,8 @@ public class UIHeroAdvancement : MonoBehaviour
         foreach (HeroLiveData d in GameObjectSingleton<DataManager>.Instance.HeroLiveDatas)
         {
             if (d.MetaData.star == beforeData.star
-                && d.state == HeroState.NONE)
+                && d.state == HeroState.NONE
+                && d != beforeLiveData)
             {
                 candidates.Add(d);
             }

@@ -76,6 +76,7 @@ public class UIIntro : GameObjectSingleton<UIIntro>
 
     public void OnClickForawrd()
     {
+        if (started) return;
         if (limitVisibleCharacters.visibleCharacterCount < storyText.text.Length) textSkipped = true;
         else
         {
@@ -123,6 +124,7 @@ public class UIIntro : GameObjectSingleton<UIIntro>
 
     IEnumerator LoadMainScene()
     {
+        started = true;
         GameObjectSingleton<DataManager>.Instance.UserData.showIntro = false;
         GameObjectSingleton<DataManager>.Instance.SaveUserData();
         GameObjectSingleton<FirebaseManager>.Instance.ReportFunnels(Funnel.scenario_end);

@@ -74,6 +74,7 @@ public class zzTransparencyCapture {
     // 黒の背景の時の色と白の背景の時の色から、1ピクセルの色を出力
     private static Color getColor(Color pColorWhenBlack, Color pColorWhenWhite) {
         var lAlpha = getAlpha(pColorWhenBlack.r, pColorWhenWhite.r);
+        if (lAlpha == 0f) return Color.clear;
         return new Color(pColorWhenBlack.r / lAlpha, pColorWhenBlack.g / lAlpha, pColorWhenBlack.b / lAlpha, lAlpha);
     }
 

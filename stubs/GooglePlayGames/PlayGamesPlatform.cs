@@ -85,7 +85,7 @@ namespace GooglePlayGames
             List<string[]> scores = ReadScores(leaderboardId);
             string[] mine = scores.Find(c => c[1] == localUser.id);
             int rank = mine == null ? 0 : 1 + scores.Count(c => long.Parse(c[2]) > long.Parse(mine[2]));
-            callback(new LeaderboardScoreData(new PlayGamesScore(rank)));
+            callback(new LeaderboardScoreData(localUser.authenticated ? new PlayGamesScore(rank) : null));
         }
 
         public void ShowLeaderboardUI(string leaderboardId, LeaderboardTimeSpan span, Action<UIStatus> callback)

@@ -6,7 +6,10 @@ namespace UnityEngine
         internal GameObject owner;
 
         public GameObject gameObject => owner;
-        public Transform transform => owner.transform;
+        // As in Unity, a destroyed component can't be read.
+        public Transform transform => destroyed
+            ? throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.")
+            : owner.transform;
 
         public override string name
         {

@@ -5,11 +5,13 @@ namespace UnityEngine
 {
     public class Input
     {
+        // Keys held, and those of them that went down this frame.
+        internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         internal static Touch[] currentTouches = new Touch[0];
         internal static bool mouseDown, mouseHeld, mouseUp;
 
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
+        public static bool GetKey(KeyCode key) => keysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
         public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
@@ -20,6 +22,7 @@ namespace UnityEngine
 
         internal static void Clear()
         {
+            keysHeld.Clear();
             keysDown.Clear();
             currentTouches = new Touch[0];
             mouseDown = mouseHeld = mouseUp = false;

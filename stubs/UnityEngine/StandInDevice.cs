@@ -51,6 +51,7 @@ namespace UnityEngine
                         Console.Out.WriteLine("key: unknown key " + rest);
                         break;
                     }
+                    Input.keysHeld.Add(key);
                     Input.keysDown.Add(key);
                     RunFrames(1);
                     Input.Clear();

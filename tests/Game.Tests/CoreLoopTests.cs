@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using GooglePlayGames;
 using UnityEngine;
 using Xunit;
@@ -20,6 +23,23 @@ public class CoreLoopTests
             GameRun.Do("wait 0.1");
         }
         Assert.True(done());
+    }
+
+    // Runs device commands; returns what the game logged as errors meanwhile.
+    private static string Errors(params string[] commands)
+    {
+        TextWriter error = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(log);
+        try
+        {
+            GameRun.Do(commands);
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        return log.ToString();
     }
 
     [Fact]
@@ -54,6 +74,10 @@ public class CoreLoopTests
             Assert.False(UEPopup.HasPopup);
             Assert.Equal("Guesty", Saved<UserData>().userName);
             Assert.Contains("guide01: " + Text(Localize.MSG_WELCOME), GameRun.Show());
+
+            // The main screen loads the leaderboard rank signed out: no player score comes back.
+            Assert.DoesNotContain("NullReferenceException", Errors("tap UISplash.OnClickStart", "wait 3", "tap UIIntro.OnClickSkip", "wait 5"));
+            Assert.Contains("stageText: STAGE - 1", GameRun.Show());
         }
         finally
         {
@@ -73,7 +97,9 @@ public class CoreLoopTests
         GameRun.Do("tap UIIntro.OnClickForawrd");
         Assert.Contains("storyText: M<color=", GameRun.Show());
 
-        GameRun.Do("tap UIIntro.OnClickSkip", "wait 5");
+        GameRun.Do("tap UIIntro.OnClickForawrd", "wait 0.1");
+        string log = GameRun.Do("tap UIIntro.OnClickSkip", "tap UIIntro.OnClickForawrd", "wait 5");
+        Assert.Single(Regex.Matches(log, "scenario_end"));
         Assert.Contains("stageText: STAGE - 1", GameRun.Show());
         Assert.False(Saved<UserData>().showIntro);
 
@@ -127,6 +153,43 @@ public class CoreLoopTests
 
         Assert.DoesNotContain("sfx_shield", GameRun.Do("wait 10", "tap UISkillButton#1.OnClickSkill"));
         Assert.Contains("sfx_shield", GameRun.Do("wait 51", "tap UISkillButton#1.OnClickSkill"));
+    }
+
+    [Fact]
+    public void AHealFillsTheHeroToItsOwnFullHp()
+    {
+        GameRun.ToMain();
+        HeroLiveData swordsman = Data.HeroLiveDatas.Find(h => h.metaId == 10001);
+        swordsman.SkillLiveDatas[0].MetaData.hp = 0.5f; // its level 25 skill raises its own hp
+        swordsman.LevelUp(24);
+        Hero hero = ThemeManager.Instance.Heros.Find(h => h.LiveData == swordsman);
+
+        hero.SetHeal(new BigNumber(1e9));
+        Assert.Equal(1f, hero.GetHpRate());
+    }
+
+    [Theory]
+    [InlineData(ShootType.ARC)]
+    [InlineData(ShootType.LINE)]
+    public void AShotWhoseTargetVanishesInFlightStillLandsAndIsCleared(ShootType type)
+    {
+        GameRun.ToMain();
+        ShootAttack shooter = new GameObject("shooter").AddComponent<ShootAttack>();
+        typeof(ShootAttack).GetField("shootType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(shooter, type);
+        GameObject target = new GameObject("target");
+        target.transform.position = new Vector3(20f, 0f, 0f);
+        bool hit = false;
+
+        shooter.ShootToTarget(target.transform, () => hit = true);
+        Transform shots = ThemeManager.Instance.transform;
+        GameObject projectile = shots.GetChild(shots.childCount - 1).gameObject;
+        Assert.Equal("prefab(Clone)", projectile.name);
+        GameRun.Do("wait 0.5");
+        UnityEngine.Object.Destroy(target);
+        GameRun.Do("wait 4");
+
+        Assert.True(hit);
+        Assert.True(projectile == null);
     }
 
     [Fact]
@@ -246,8 +309,11 @@ public class CoreLoopTests
         GameRun.Do("tap UITabContents.OnClickTab 2", "tap UIDungeonItem.OnClickPlay", "wait 3");
         Assert.Equal(PlayMode.DUNGEON, GameManager.Instance.CurrentPlayMode);
 
-        GameRun.Do("key Escape", "wait 0.5");
-        Assert.Contains("messageText: " + Text(Localize.MSG_BACK_DUNGEON), GameRun.Show());
+        GameRun.Do("key Escape");
+        Input.keysHeld.Add(KeyCode.Escape); // a long press: the key stays down for a few more frames
+        GameRun.Do("wait 0.1");
+        Input.keysHeld.Clear();
+        Assert.Single(Regex.Matches(GameRun.Show(), Regex.Escape("messageText: " + Text(Localize.MSG_BACK_DUNGEON))));
         GameRun.Do("tap MessagePop.OnClickButton1", "wait 3");
         Assert.Equal(PlayMode.THEME, GameManager.Instance.CurrentPlayMode);
         Assert.False(ThemeManager.Instance is DungeonManager);

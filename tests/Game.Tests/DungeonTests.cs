@@ -68,9 +68,13 @@ public class DungeonTests
         DungeonLiveData dungeon = First(tab);
         Data.DailyMissionList.liveDatas[0] = new DailyMissionLiveData(GameObjectSingleton<MetaDataLoader>.Instance.DailyMissionMetaDatas.Find(m => m.id == 170003 + tab));
         int keys = Data.UserData.key;
+        HeroLiveData swordsman = Data.HeroLiveDatas.Find(h => h.metaId == 10001);
+        swordsman.SkillLiveDatas[0].MetaData.def = 0.5f; // its level 25 skill raises its own defence
+        swordsman.LevelUp(24);
 
         GameRun.Do("tap UIDungeonItem.OnClickPlay", "wait 3");
         Assert.Equal(PlayMode.DUNGEON, Game.CurrentPlayMode);
+        Assert.Equal((decimal)Data.GetHeroForceDef(swordsman), (decimal)Data.GetHeroDef(swordsman));
         Assert.NotEmpty(ThemeManager.Instance.Monsters);
         Assert.Contains("clearRewardTransform/rewardPrefab(Clone): X", Result(60));
         GameRun.Do("tap DungeonResultPop.OnClickExit", "wait 2");

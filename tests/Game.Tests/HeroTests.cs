@@ -151,6 +151,29 @@ public class HeroTests
     }
 
     [Fact]
+    public void PromotingARestingHeroTakesNeitherItselfNorItsTwinInTheLineUp()
+    {
+        Start(10121);
+        HeroLiveData twin = new HeroLiveData(Data.UserData.lastHeroId++, 10001).SetState(HeroState.NONE);
+        twin.SetMetaData(Hero(10001).MetaData);
+        twin.SetCostMetaData(Hero(10001).CostMetaData);
+        twin.ForceUp(twin.CostMetaData.maxLevel);
+        Data.HeroLiveDatas.Add(twin);
+        Data.UserData.dia = 100;
+        UIHeroContent.Instance.Refresh();
+
+        // The resting twin is first in the rest list; the material list offers the archer alone, not the twin itself.
+        GameRun.Do("tap UIHeroContent.OnClickTab 1", "tap UIHeroAllItem.OnClick", "tap UIHeroDetail.OnClickGradeUp", "tap UIHeroMaterialSlot.OnClickSlot", "wait 1");
+        Assert.Contains("tap: no active AdvancemenetHeroSelectItem #1", GameRun.Do("tap AdvancemenetHeroSelectItem#1.OnClickThumb"));
+        GameRun.Do("tap AdvancemenetHeroSelectItem.OnClickThumb", "wait 1", "tap UIHeroAdvancement.OnClickAdvancement", "wait 1", "tap MessagePop.OnClickButton1", "wait 1");
+
+        List<HeroLiveData> saved = SavedHeroes();
+        Assert.DoesNotContain(saved, h => h.id == twin.id || h.metaId == 10121);
+        Assert.Equal(HeroState.LIVE, saved.Find(h => h.metaId == 10001).state);
+        Assert.Contains(ThemeManager.Instance.Heros, h => h.LiveData.metaId == 10001);
+    }
+
+    [Fact]
     public void RecruitWithHeroPointsAndDia()
     {
         Start(10121);

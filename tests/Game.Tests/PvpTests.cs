@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -26,7 +27,11 @@ public class PvpTests
     [Fact]
     public void BattleTabShowsTodaysOpponents()
     {
-        string screen = OpenBattleTab();
+        GameRun.ToMain();
+        User.maxStage = 10;
+        ClockAt(12);
+        typeof(NetworkManager).GetField("user", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null); // not yet had from the server
+        string screen = GameRun.Do("tap UITabContents.OnClickTab 3", "wait 2", "show");
 
         Assert.Contains("challengeTab/countText: 5 / 5", screen);
         Assert.Contains("challengeTab/myInfo/nameText: " + User.userName, screen);
@@ -35,6 +40,7 @@ public class PvpTests
             Assert.Contains("UIBattleUserItem(Clone)/nameText: Rival " + i, screen);
         }
         Assert.Equal(CommonUtils.TodayCount, User.lastPvPMathingDay);
+        Assert.False(UEPopup.HasPopup);
     }
 
     [Fact]

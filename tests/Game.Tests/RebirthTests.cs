@@ -53,9 +53,6 @@ public class RebirthTests
         string screen = GameRun.Show();
         Assert.Contains("stageText: STAGE - 1", screen);
         Assert.Contains(Text(Localize.MSG_FIRST_REBIRTH_REWARD), screen);
-        Assert.Contains(Text(Localize.MSG_ASK_SAVE), screen);
-
-        GameRun.Do("tap MessagePop.OnClickButton1", "wait 1");
         Assert.True(File.Exists(Path.Combine(dataDir, "savedgames", "WH_SAVE")));
     }
 
@@ -129,7 +126,7 @@ public class RebirthTests
     {
         Start(20, 0);
         Data.UserData.rebirthCount = 1;
-        GameRun.Do("tap UITop.OnClickRebirth", "wait 1", "tap RebirthPop.OnClickRebirthButton", "wait 4", "tap MessagePop.OnClickButton1", "wait 1");
+        GameRun.Do("tap UITop.OnClickRebirth", "wait 1", "tap RebirthPop.OnClickRebirthButton", "wait 4");
         string screen = GameRun.Show();
         Assert.Contains(Text(Localize.MSG_ASK_REVIEW), screen);
         Assert.Contains("MessagePop(Clone)/button2Text" + Text(Localize.COMMON_BTN_NO), screen);
@@ -137,13 +134,12 @@ public class RebirthTests
         Assert.True(SavedUser().askRewview);
 
         Data.UserData.stage = 20;
-        GameRun.Do("tap UITop.OnClickRebirth", "wait 1", "tap RebirthPop.OnClickRebirthButton", "wait 4", "tap MessagePop.OnClickButton1", "wait 1");
+        GameRun.Do("tap UITop.OnClickRebirth", "wait 1", "tap RebirthPop.OnClickRebirthButton", "wait 4");
         Assert.DoesNotContain(Text(Localize.MSG_ASK_REVIEW), GameRun.Show());
 
         Data.UserData.stage = 20;
         Data.UserData.rebirthCount = 4;
-        string log = GameRun.Do("tap UITop.OnClickRebirth", "wait 1", "tap RebirthPop.OnClickRebirthButton", "wait 4",
-            "tap MessagePop.OnClickButton1", "wait 1", "tap MessagePop.OnClickButton1", "wait 1");
+        string log = GameRun.Do("tap UITop.OnClickRebirth", "wait 1", "tap RebirthPop.OnClickRebirthButton", "wait 4", "tap MessagePop.OnClickButton1", "wait 1");
         Assert.Contains("OpenURL: market://", log);
         Assert.False(SavedUser().askRewview);
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -209,6 +210,9 @@ public class RewardTests
             Assert.Contains("MessagePop(Clone)/messageText" + Text(message), Coupon(code));
             GameRun.Do("tap MessagePop.OnClickButton1", "wait 1");
         }
+        // The coupon server can't be reached.
+        typeof(NetworkManager).GetField("couponURL", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameObjectSingleton<NetworkManager>.Instance, "http://127.0.0.1:1/coupons");
+        Assert.Contains("MessagePop(Clone)/messageText" + Text(Localize.MSG_COUPON_NOT_EXIST), Coupon("WHSTART"));
         Assert.Equal(dia, SavedUser().dia);
     }
 }

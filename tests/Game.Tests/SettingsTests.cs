@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using GooglePlayGames;
 using UnityEngine;
 using Xunit;
@@ -173,9 +175,11 @@ public class SettingsTests
         Assert.Contains("[AppsFlyer] trackRichEvent ca_ad_rv_completed", log);
         int reserved = log.IndexOf("[Notifications] SendCustom 2 in 03:00:00"), cancelled = log.IndexOf("[Notifications] CancelAll");
         Assert.True(reserved >= 0 && cancelled > reserved);
+        string[] ids = Regex.Matches(log, @"SendCustom (\d+) ").Select(m => m.Groups[1].Value).ToArray();
+        Assert.Equal(ids.Length, ids.Distinct().Count()); // no notice replaces another
         Assert.Contains("[AdMob] rewarded video loaded", log.Substring(log.IndexOf("[AdMob] showing an ad")));
         Assert.Equal(1, Data.UserData.rewardAd);
-        Assert.Contains("[Notifications] SendCustom 2 in 2.00:00:00", Quit());
+        Assert.Contains("[Notifications] SendCustom 6 in 2.00:00:00", Quit());
     }
 
     [Fact]
