@@ -8,7 +8,7 @@ public class AudioManager
     }
     
     public static void PlayBGM(BGM bgm, float delay = 0.5f) {
-        if (GameObjectSingleton<DataManager>.Instance != null && GameObjectSingleton<DataManager>.Instance.ConfigData.soundOnOff && !AudioController.IsPlaying(bgm.ToString())) {
+        if (GameObjectSingleton<DataManager>.Instance != null && GameObjectSingleton<DataManager>.Instance.SettingData.soundOnOff && !AudioController.IsPlaying(bgm.ToString())) {
             AudioController.StopMusic(delay * 2);
             AudioController.PlayMusic(bgm.ToString(), 1f, delay, 0f);
         }
@@ -23,13 +23,13 @@ public class AudioManager
     }
 	
     public static void PlaySFX(SFX sfx) {
-        if (GameObjectSingleton<DataManager>.Instance != null && GameObjectSingleton<DataManager>.Instance.ConfigData.sfxOnOff) {
+        if (GameObjectSingleton<DataManager>.Instance != null && GameObjectSingleton<DataManager>.Instance.SettingData.sfxOnOff) {
             AudioController.Play(sfx.ToString());
         }
     }
     
     public static void PlaySFX(SFX_UI sfx_ui) {
-        if (GameObjectSingleton<DataManager>.Instance != null && GameObjectSingleton<DataManager>.Instance.ConfigData.sfxOnOff) {
+        if (GameObjectSingleton<DataManager>.Instance != null && GameObjectSingleton<DataManager>.Instance.SettingData.sfxOnOff) {
             AudioController.Play(sfx_ui.ToString());
         }
     }

@@ -16,7 +16,7 @@ public class DataManager : GameObjectSingleton<DataManager>
 	public UserData UserData { get => userData; }
 
 	private SettingData settingData;
-	public SettingData ConfigData { get => settingData; }
+	public SettingData SettingData { get => settingData; }
 
 	private SpeedBuffData speedBuffData;
 	public SpeedBuffData SpeedBuffData { get => speedBuffData; }
@@ -1418,7 +1418,7 @@ public class DataManager : GameObjectSingleton<DataManager>
 		{
 			settingData = new SettingData();
 			settingData.language = Application.systemLanguage == SystemLanguage.Korean ? Language.KR : Language.EN;
-			SaveData(ConfigData);
+			SaveData(SettingData);
 		}
 	}
 

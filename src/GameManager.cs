@@ -162,13 +162,13 @@ public class GameManager : GameObjectSingleton<GameManager> {
 			return GameObjectSingleton<DataManager>.Instance.DataLoaded;
 		});
 
-		language = GameObjectSingleton<DataManager>.Instance.ConfigData.language;
+		language = GameObjectSingleton<DataManager>.Instance.SettingData.language;
 
 		dataLoaded = true;
 
 		FB.Init ();
 
-		if(GameObjectSingleton<DataManager>.Instance.ConfigData.keepScreenOn) {
+		if(GameObjectSingleton<DataManager>.Instance.SettingData.keepScreenOn) {
 			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		}
 		else {
@@ -251,7 +251,7 @@ public class GameManager : GameObjectSingleton<GameManager> {
 
 	#region Save
 	private void SaveLanguage() {
-		GameObjectSingleton<DataManager>.Instance.ConfigData.language = language;
+		GameObjectSingleton<DataManager>.Instance.SettingData.language = language;
 		GameObjectSingleton<DataManager>.Instance.SaveSettingData();
 	}
 	#endregion Save
@@ -537,7 +537,7 @@ public class GameManager : GameObjectSingleton<GameManager> {
 
 	private void ReserveNotification()
 	{
-		if (!GameObjectSingleton<DataManager>.Instance.ConfigData.useNotificaiton) { return; }
+		if (!GameObjectSingleton<DataManager>.Instance.SettingData.useNotificaiton) { return; }
 
         NotificationManager.SendCustom(new Assets.SimpleAndroidNotifications.Data.NotificationParams() { Id = 2, Delay = TimeSpan.FromHours(3), Title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_END_OF_REST), Ticker = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.NOTI_TITLE), Multiline = true, SmallIcon = Assets.SimpleAndroidNotifications.Enums.NotificationIcon.Clock, LargeIcon = "app_icon" });
 

@@ -35,7 +35,7 @@ public class GuideDungeonEnterPop : UEPopup
 
         // The flag is written to the config data and saved as settings, so the choice persists
         // after this popup closes.
-        GameObjectSingleton<DataManager>.Instance.ConfigData.showGuideDungeonEnter = false;
+        GameObjectSingleton<DataManager>.Instance.SettingData.showGuideDungeonEnter = false;
         GameObjectSingleton<DataManager>.Instance.SaveSettingData();
 
         Hide();

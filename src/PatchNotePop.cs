@@ -43,7 +43,7 @@ public class PatchNotePop : UEPopup
 	public void OnClickNoMore()
 	{
 		AudioManager.PlaySFX(SFX_UI.button_click);
-		GameObjectSingleton<DataManager>.Instance.ConfigData.showGuideDungeonEnter = false;
+		GameObjectSingleton<DataManager>.Instance.SettingData.showGuideDungeonEnter = false;
 		GameObjectSingleton<DataManager>.Instance.SaveSettingData();
 		Hide();
 	}

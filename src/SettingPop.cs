@@ -1,5 +1,5 @@
 /*
- * Settings popup. Each switch writes one flag into DataManager.ConfigData and saves settings
+ * Settings popup. Each switch writes one flag into DataManager.SettingData and saves settings
  * immediately; the BGM and screen switches also act on the audio and the device sleep timer. Init
  * runs on every Show and fills the switches, language toggle, version and player id from stored
  * data before refreshing the labels. The language toggles set GameManager.Language and relabel
@@ -86,9 +86,9 @@ public class SettingPop : UEPopup
 	public void OnSwitchBGM(bool onOff)
 	{
 		AudioManager.PlaySFX(SFX_UI.button_click);
-		GameObjectSingleton<DataManager>.Instance.ConfigData.soundOnOff = onOff;
+		GameObjectSingleton<DataManager>.Instance.SettingData.soundOnOff = onOff;
 		GameObjectSingleton<DataManager>.Instance.SaveSettingData();
-		if (!GameObjectSingleton<DataManager>.Instance.ConfigData.soundOnOff)
+		if (!GameObjectSingleton<DataManager>.Instance.SettingData.soundOnOff)
 		{
 			AudioController.StopMusic();
 		}
@@ -97,7 +97,7 @@ public class SettingPop : UEPopup
 	public void OnSwitchSFX(bool onOff)
 	{
 		AudioManager.PlaySFX(SFX_UI.button_click);
-		GameObjectSingleton<DataManager>.Instance.ConfigData.sfxOnOff = onOff;
+		GameObjectSingleton<DataManager>.Instance.SettingData.sfxOnOff = onOff;
 		GameObjectSingleton<DataManager>.Instance.SaveSettingData();
 	}
 
@@ -108,9 +108,9 @@ public class SettingPop : UEPopup
 	public void OnSwitchKeppScreen(bool onOff)
 	{
 		AudioManager.PlaySFX(SFX_UI.button_click);
-		GameObjectSingleton<DataManager>.Instance.ConfigData.keepScreenOn = onOff;
+		GameObjectSingleton<DataManager>.Instance.SettingData.keepScreenOn = onOff;
 		GameObjectSingleton<DataManager>.Instance.SaveSettingData();
-		if (GameObjectSingleton<DataManager>.Instance.ConfigData.keepScreenOn)
+		if (GameObjectSingleton<DataManager>.Instance.SettingData.keepScreenOn)
 		{
 			Screen.sleepTimeout = -1;
 		}
@@ -123,7 +123,7 @@ public class SettingPop : UEPopup
 	public void OnNotificaiton(bool onOff)
 	{
 		AudioManager.PlaySFX(SFX_UI.button_click);
-		GameObjectSingleton<DataManager>.Instance.ConfigData.useNotificaiton = onOff;
+		GameObjectSingleton<DataManager>.Instance.SettingData.useNotificaiton = onOff;
 		GameObjectSingleton<DataManager>.Instance.SaveSettingData();
 	}
 
@@ -213,10 +213,10 @@ public class SettingPop : UEPopup
 
 	private void Init()
 	{
-		bgmBtn.SetOnOff(GameObjectSingleton<DataManager>.Instance.ConfigData.soundOnOff);
-		sfxBtn.SetOnOff(GameObjectSingleton<DataManager>.Instance.ConfigData.sfxOnOff);
-		keepBtn.SetOnOff(GameObjectSingleton<DataManager>.Instance.ConfigData.keepScreenOn);
-		notiBtn.SetOnOff(GameObjectSingleton<DataManager>.Instance.ConfigData.useNotificaiton);
+		bgmBtn.SetOnOff(GameObjectSingleton<DataManager>.Instance.SettingData.soundOnOff);
+		sfxBtn.SetOnOff(GameObjectSingleton<DataManager>.Instance.SettingData.sfxOnOff);
+		keepBtn.SetOnOff(GameObjectSingleton<DataManager>.Instance.SettingData.keepScreenOn);
+		notiBtn.SetOnOff(GameObjectSingleton<DataManager>.Instance.SettingData.useNotificaiton);
 
 		// Only the matching toggle is switched on; any language other than Korean selects the
 		// English toggle.

@@ -95,7 +95,7 @@ public class UITabContents : GameObjectSingleton<UITabContents>
             shopNewObj.SetActive(false);
         }
 
-        if (tabIndex == 2 && GameObjectSingleton<DataManager>.Instance.ConfigData.showGuideDungeonEnter)
+        if (tabIndex == 2 && GameObjectSingleton<DataManager>.Instance.SettingData.showGuideDungeonEnter)
         {
             GuideDungeonEnterPop.ShowPopup();
         }

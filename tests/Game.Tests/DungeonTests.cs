@@ -43,7 +43,7 @@ public class DungeonTests
     private static void Open(int tab, int force = 0)
     {
         GameRun.ToMain();
-        Data.ConfigData.showGuideDungeonEnter = false;
+        Data.SettingData.showGuideDungeonEnter = false;
         Data.HeroLiveDatas.ForEach(h => h.ForceUp(force));
         GameRun.Do("tap UITabContents.OnClickTab 2", "tap UIDungeonContent.OnClickTab " + tab, "wait 1");
     }

@@ -50,7 +50,7 @@ public class SettingsTests
 
         Assert.DoesNotContain("[Notifications]", Quit());
         GameRun.Boot(dir);
-        SettingData saved = Data.ConfigData;
+        SettingData saved = Data.SettingData;
         Assert.True(!saved.soundOnOff && !saved.sfxOnOff && saved.keepScreenOn && !saved.useNotificaiton);
         Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
         Assert.DoesNotContain("[Audio] music", GameRun.Do("tap UISplash.OnClickStart", "wait 3"));
@@ -72,7 +72,7 @@ public class SettingsTests
         Assert.Contains("UIMain/top/titleText: 초록 들판\n", GameRun.Show());
         GameRun.Do("tap UITop.OnClickSetting", "wait 1", "tap SettingPop.OnClickLanguageEN true");
         Assert.Contains("SettingPop(Clone)/titleText: Settings\n", GameRun.Show());
-        Assert.Equal(Language.EN, Data.ConfigData.language);
+        Assert.Equal(Language.EN, Data.SettingData.language);
     }
 
     [Fact]
