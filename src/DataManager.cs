@@ -874,22 +874,22 @@ public class DataManager : GameObjectSingleton<DataManager>
 
 	public int GetHeroCostHeroPoint(HeroMetaData metaData)
 	{
-		float reduceType = 1.0f;
+		float reduceRate = 1.0f;
 		foreach (TreasureLiveData treasureLiveData in treasureLiveDatas)
 		{
-			reduceType -= treasureLiveData.HeroRecruitD;
+			reduceRate -= treasureLiveData.HeroRecruitD;
 		}
-		return (int)((float)metaData.costHeroPoint * Mathf.Max(0.01f, reduceType));
+		return (int)((float)metaData.costHeroPoint * Mathf.Max(0.01f, reduceRate));
 	}
 
 	public int GetHeroCostDia(HeroMetaData metaData)
 	{
-		float reduceType = 1.0f;
+		float reduceRate = 1.0f;
 		foreach (TreasureLiveData treasureLiveData in treasureLiveDatas)
 		{
-			reduceType -= treasureLiveData.HeroRecruitD;
+			reduceRate -= treasureLiveData.HeroRecruitD;
 		}
-		return (int)((float)metaData.costDia * Mathf.Max(0.01f, reduceType));
+		return (int)((float)metaData.costDia * Mathf.Max(0.01f, reduceRate));
 	}
 
 	public BigNumber GetMonsterDamage(MonsterLiveData liveData)
@@ -1136,10 +1136,10 @@ public class DataManager : GameObjectSingleton<DataManager>
 		}
 		SaveQuestData();
 
-		var query = (int)GameObjectSingleton<DataManager>.Instance.trainingLiveDatas.Find((t) => t.metaId == 100010).CurValue; ;
-		if (query > 0)
+		var quickStartMinutes = (int)GameObjectSingleton<DataManager>.Instance.trainingLiveDatas.Find((t) => t.metaId == 100010).CurValue; ;
+		if (quickStartMinutes > 0)
 		{
-			GameObjectSingleton<DataManager>.Instance.SpeedBuffData.SetBuff(3, (query * 60));
+			GameObjectSingleton<DataManager>.Instance.SpeedBuffData.SetBuff(3, (quickStartMinutes * 60));
 		}
 	}
 	#endregion
