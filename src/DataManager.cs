@@ -1688,8 +1688,8 @@ public class DataManager : GameObjectSingleton<DataManager>
 
 	private List<ShopHero> RandomPickShopHero()
 	{
-		var greenUR = new List<ShopHero>();
-		var redSSR = new List<ShopHero>();
+		var shopPool = new List<ShopHero>();
+		var diaPool = new List<ShopHero>();
 		foreach (var meta in GameObjectSingleton<MetaDataLoader>.Instance.HeroMetaDatas)
 		{
 			if (meta.show == 0) continue;
@@ -1697,12 +1697,12 @@ public class DataManager : GameObjectSingleton<DataManager>
 			if (meta.grade == 1 && meta.pro == 1) // UR
 			{
 				for (int i = 0; i < 30; i++)
-					greenUR.Add(GetShopHero(meta));
+					shopPool.Add(GetShopHero(meta));
 			}
 			else if (meta.grade == 2 && meta.pro == 1) // SSR
 			{
 				for (int i = 0; i < 10; i++)
-					greenUR.Add(GetShopHero(meta));
+					shopPool.Add(GetShopHero(meta));
 			}
 			else if (meta.grade == 3 && meta.pro == 1) // SR
 			{
@@ -1710,29 +1710,29 @@ public class DataManager : GameObjectSingleton<DataManager>
 				{
 					for (int i = 0; i < 1; i++)
 					{
-						greenUR.Add(GetShopHero(meta));
-						redSSR.Add(GetShopHero(meta, true));
+						shopPool.Add(GetShopHero(meta));
+						diaPool.Add(GetShopHero(meta, true));
 					}
 				}
 				else
 				{
 					for (int i = 0; i < 2; i++)
 					{
-						greenUR.Add(GetShopHero(meta));
-						redSSR.Add(GetShopHero(meta, true));
+						shopPool.Add(GetShopHero(meta));
+						diaPool.Add(GetShopHero(meta, true));
 					}
 				}
 			}
 		}
 
-		bool pickRedSSR = UnityEngine.Random.Range(0, 100) > 50;
+		bool pickDiaPool = UnityEngine.Random.Range(0, 100) > 50;
 		var totalList = new List<ShopHero>();
-		totalList.Add(greenUR[UnityEngine.Random.Range(0, greenUR.Count)]);
-		totalList.Add(greenUR[UnityEngine.Random.Range(0, greenUR.Count)]);
-		totalList.Add(greenUR[UnityEngine.Random.Range(0, greenUR.Count)]);
-		totalList.Add(greenUR[UnityEngine.Random.Range(0, greenUR.Count)]);
-		if (pickRedSSR) totalList.Add(redSSR[UnityEngine.Random.Range(0, redSSR.Count)]);
-		else totalList.Add(greenUR[UnityEngine.Random.Range(0, greenUR.Count)]);
+		totalList.Add(shopPool[UnityEngine.Random.Range(0, shopPool.Count)]);
+		totalList.Add(shopPool[UnityEngine.Random.Range(0, shopPool.Count)]);
+		totalList.Add(shopPool[UnityEngine.Random.Range(0, shopPool.Count)]);
+		totalList.Add(shopPool[UnityEngine.Random.Range(0, shopPool.Count)]);
+		if (pickDiaPool) totalList.Add(diaPool[UnityEngine.Random.Range(0, diaPool.Count)]);
+		else totalList.Add(shopPool[UnityEngine.Random.Range(0, shopPool.Count)]);
 
 		return totalList;
 	}
