@@ -165,7 +165,6 @@ public class DataManager : GameObjectSingleton<DataManager>
 
 	public BigNumber GetQuestReward(QuestLiveData liveData)
 	{
-		var heroReward = liveData.Reward;
 		if (GameObjectSingleton<GameManager>.Instance.IsGoldBuffTime)
 		{
 			return (liveData.Reward * (decimal)(questRewardUp * 2f));
@@ -879,7 +878,7 @@ public class DataManager : GameObjectSingleton<DataManager>
 		{
 			reduceRate -= treasureLiveData.HeroRecruitD;
 		}
-		return (int)((float)metaData.costHeroPoint * Mathf.Max(0.01f, reduceRate));
+		return (int)(metaData.costHeroPoint * Mathf.Max(0.01f, reduceRate));
 	}
 
 	public int GetHeroCostDia(HeroMetaData metaData)
@@ -889,7 +888,7 @@ public class DataManager : GameObjectSingleton<DataManager>
 		{
 			reduceRate -= treasureLiveData.HeroRecruitD;
 		}
-		return (int)((float)metaData.costDia * Mathf.Max(0.01f, reduceRate));
+		return (int)(metaData.costDia * Mathf.Max(0.01f, reduceRate));
 	}
 
 	public BigNumber GetMonsterDamage(MonsterLiveData liveData)
@@ -934,12 +933,12 @@ public class DataManager : GameObjectSingleton<DataManager>
 
 	public BigNumber GetCastleHp(int stage)
 	{
-		return (BigNumber)(GameObjectSingleton<MetaDataLoader>.Instance.GetConfigValue(ConfigKey.castle_hp).value * (1f + GameObjectSingleton<DataManager>.Instance.trainingLiveDatas.Find((t) => t.metaId == 100001).CurValue));
+		return GameObjectSingleton<MetaDataLoader>.Instance.GetConfigValue(ConfigKey.castle_hp).value * (1f + GameObjectSingleton<DataManager>.Instance.trainingLiveDatas.Find((t) => t.metaId == 100001).CurValue);
 	}
 
 	public BigNumber GetPortalHp(int stage)
 	{
-		return (BigNumber)(GameObjectSingleton<MetaDataLoader>.Instance.GetConfigValue(ConfigKey.enemy_castle_hp).value * stage);
+		return GameObjectSingleton<MetaDataLoader>.Instance.GetConfigValue(ConfigKey.enemy_castle_hp).value * stage;
 	}
 	#endregion
 
@@ -970,7 +969,7 @@ public class DataManager : GameObjectSingleton<DataManager>
 			// 시간 버프가 유효한 경우 게임 스피드 올리기
 			if (speedBuffData.finishTime > CommonUtils.NowTotalSeconds)
 			{
-				Time.timeScale = (float)speedBuffData.speed;
+				Time.timeScale = speedBuffData.speed;
 			}
 		}
 	}
