@@ -13,7 +13,7 @@ public class Character : MonoBehaviour, ITargetable
     private readonly string FX_RANGE_DAMAGE = "Prefabs/Fx/FX_Take_Damage";
     private readonly string FX_GRIFFIN_DAMAGE = "Prefabs/Fx/FX_GriffinRider_Damage";
     private readonly string FX_SPEAR_DAMAGE = "Prefabs/Fx/FX_Spearman_Damage";
-    private readonly string FX_NIGHT_DAMAGE = "Prefabs/Fx/FX_Knight_Damage";
+    private readonly string FX_KNIGHT_DAMAGE = "Prefabs/Fx/FX_Knight_Damage";
     private readonly string FX_PALADIN_DAMAGE = "Prefabs/Fx/FX_Paladin_damage";
     private readonly string FX_MUSKETEER_DAMAGE = "Prefabs/Fx/FX_Musketeer_damage";
 
@@ -301,8 +301,8 @@ public class Character : MonoBehaviour, ITargetable
 
     protected IEnumerator PlayAnim(string animationName, float speed = 1f)
     {
-        var target = animationList.Find((Spine.Animation a) => { return a.Name.Equals(animationName); });
-        if (target == null)
+        var anim = animationList.Find((Spine.Animation a) => { return a.Name.Equals(animationName); });
+        if (anim == null)
         {
             Debug.LogError(gameObject.name + " " + "PlayAnim" + " " + animationName + " is not found.");
             yield break;
@@ -310,9 +310,9 @@ public class Character : MonoBehaviour, ITargetable
         else
         {
             skeletonAnimation.timeScale = speed;
-            skeletonAnimation.AnimationName = target.Name;
+            skeletonAnimation.AnimationName = anim.Name;
 
-            yield return new WaitForSeconds(target.Duration / speed);
+            yield return new WaitForSeconds(anim.Duration / speed);
         }
     }
 
@@ -371,7 +371,7 @@ public class Character : MonoBehaviour, ITargetable
             case ATKType.SPEAR:
                 if (metaData.sType == SpecialType.KNIGHT)
                 {
-                    fx = Instantiate<GameObject>(Resources.Load<GameObject>(FX_NIGHT_DAMAGE));
+                    fx = Instantiate<GameObject>(Resources.Load<GameObject>(FX_KNIGHT_DAMAGE));
                 }
                 else
                 {
