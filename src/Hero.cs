@@ -57,23 +57,23 @@ public class Hero : Character
         {
             base.SetDamage(damage, Attr.NONE);
             
-            BigNumber def;
+            BigNumber damageRate;
             
             if (this.isOpponent)
             {
-                def = (damage - liveData.ForceDef) / damage;
+                damageRate = (damage - liveData.ForceDef) / damage;
             }
             else
             {
-                def = (damage - DataManager.Instance.GetHeroDef(liveData)) / damage;
+                damageRate = (damage - DataManager.Instance.GetHeroDef(liveData)) / damage;
             }
 
-            if (def < 0.1)
+            if (damageRate < 0.1)
             {
-                def = 0.1;
+                damageRate = 0.1;
             }
 
-            BigNumber result = damage * (decimal)def;
+            BigNumber result = damage * (decimal)damageRate;
             
             float attrValue = MetaDataLoader.Instance.GetConfigValue(ConfigKey.attribution_attack).value;
             float counterAttrValue = MetaDataLoader.Instance.GetConfigValue(ConfigKey.attribution_counter_attack).value;
@@ -430,7 +430,7 @@ public class Hero : Character
                     {
                         var rectCenter = new Rect(transform.position.x - (IsFlipedX() ? attackRange : 0), transform.position.y, attackRange, 0.4f);
                         
-                        int extraAttackMax = 0;
+                        int extraAttackCount = 0;
                         List<ITargetable> targets;
 
                         if (ThemeManager.Instance.IsPvp)
@@ -458,10 +458,10 @@ public class Hero : Character
                                 if (ThemeManager.Instance.IsPvp)
                                     ThemeManager.Instance.AddAccAttack(!this.isOpponent, metaData.id, attackDamage2);
 
-                                extraAttackMax++;
+                                extraAttackCount++;
                             }
 
-                            if (extraAttackMax == 2)
+                            if (extraAttackCount == 2)
                             {
                                 break;
                             }

@@ -32,14 +32,14 @@ public class Monster : Character
         {
             base.SetDamage(damage, Attr.NONE);
             
-            BigNumber def = (damage - DataManager.Instance.GetMonsterDef(liveData)) / damage;
+            BigNumber damageRate = (damage - DataManager.Instance.GetMonsterDef(liveData)) / damage;
             
-            if (def < 0.1)
+            if (damageRate < 0.1)
             {
-                def = 0.1;
+                damageRate = 0.1;
             }
             
-            BigNumber result =  damage * (decimal)def;
+            BigNumber result =  damage * (decimal)damageRate;
 
             CurrentHP -= result > 0 ? result : 1; 
             UpdateHpGage((float)(CurrentHP / liveData.Hp));
