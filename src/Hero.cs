@@ -189,9 +189,9 @@ public class Hero : Character
         {
             if (liveData.MetaData.type == ATKType.MELEE || liveData.MetaData.type == ATKType.SPEAR)
             {
-                if (Vector2.Distance((Vector2) transform.position, GetMeleeTargetOffsetPos()) > liveData.MetaData.range / 2)
+                if (Vector2.Distance(transform.position, GetMeleeTargetOffsetPos()) > liveData.MetaData.range / 2)
                 {
-                    transform.position = Vector2.SmoothDamp((Vector2) transform.position, GetMeleeTargetOffsetPos(), ref velocity, 0.4f);
+                    transform.position = Vector2.SmoothDamp(transform.position, GetMeleeTargetOffsetPos(), ref velocity, 0.4f);
                     var heroPos = transform.position;
                     heroPos.y = Mathf.Max(2f, heroPos.y);
                     transform.transform.position = heroPos;

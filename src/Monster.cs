@@ -145,9 +145,9 @@ public class Monster : Character
             if (liveData.MetaData.type == ATKType.MELEE ||
                 liveData.MetaData.type == ATKType.SPEAR)
             {
-                if (Vector2.Distance((Vector2) transform.position, GetMeleeTargetOffsetPos()) > liveData.MetaData.range / 2)
+                if (Vector2.Distance(transform.position, GetMeleeTargetOffsetPos()) > liveData.MetaData.range / 2)
                 {
-                    transform.position = Vector2.SmoothDamp((Vector2) transform.position, GetMeleeTargetOffsetPos(), ref velocity, 0.4f);
+                    transform.position = Vector2.SmoothDamp(transform.position, GetMeleeTargetOffsetPos(), ref velocity, 0.4f);
                     var monsterPos = transform.position;
                     monsterPos.y = Mathf.Max(2f, monsterPos.y);
                     transform.transform.position = monsterPos;
