@@ -94,9 +94,9 @@ public class BossDungeonManager : ThemeManager
         
         for(int i = 0; i < spawnCount; i++) {
             int id = monsterId[Random.Range(0, difficulty)] + (difficulty > 2 ? Random.Range(0, 3) : Random.Range(0, 2));
-            float spawnX = i < 5 ? 0 : (i - 4) / 2f;
-            float minX = i < 5 ? (7 - i) : 0;
-            monsterLiveDatas.Add(CreateMonsterLiveData(id, spawnLevel, spawnX, minX));
+            float spawnDelay = i < 5 ? 0 : (i - 4) / 2f;
+            float prePosX = i < 5 ? (7 - i) : 0;
+            monsterLiveDatas.Add(CreateMonsterLiveData(id, spawnLevel, spawnDelay, prePosX));
         }
 
         int spawnPosIndex = 0;

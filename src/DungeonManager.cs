@@ -174,9 +174,9 @@ public class DungeonManager : ThemeManager
                 (currentDifficulty > 2 ? (currentDifficulty > 4 ? Random.Range(1, 3) : Random.Range(0, 3)) : Random.Range(0, 2));
 
             float spawnDelay = i < 5 ? 0 : (i - 4) / 2f;
-            float initialHitTimer = i < 5 ? 7 - i : 0;
+            float prePosX = i < 5 ? 7 - i : 0;
 
-            monsterLiveData.Add(CreateMonsterLiveData(monsterId, monsterLevel, spawnDelay, initialHitTimer));
+            monsterLiveData.Add(CreateMonsterLiveData(monsterId, monsterLevel, spawnDelay, prePosX));
         }
 
         /// 데이터를 반영해서 몬스테 가져오기
@@ -185,9 +185,9 @@ public class DungeonManager : ThemeManager
 
         foreach (MonsterLiveData spawnData in monsterLiveData)
         {
-            Vector2 randomInsdeCircle = monsterSpawnPositions[spawnPosIndex].position;
+            Vector2 spawnPosition = monsterSpawnPositions[spawnPosIndex].position;
             
-            StartCoroutine(SpawnMonster(randomInsdeCircle, spawnData));
+            StartCoroutine(SpawnMonster(spawnPosition, spawnData));
             yield return null;
 
             if (++spawnPosIndex == monsterSpawnPositions.Length) spawnPosIndex = 0;
@@ -211,9 +211,9 @@ public class DungeonManager : ThemeManager
             int monsterId = monsterIds[Mathf.Min(Random.Range(0, currentDifficulty + 3), monsterIds.Length - 1)];
 
             float spawnDelay = i;
-            float initialHitTimer = i < 3 ? 3 - i : 0;
+            float prePosX = i < 3 ? 3 - i : 0;
 
-            monsterLiveData.Add(CreateMonsterLiveData(monsterId, monsterLevel, spawnDelay, initialHitTimer));
+            monsterLiveData.Add(CreateMonsterLiveData(monsterId, monsterLevel, spawnDelay, prePosX));
         }
 
         /// 데이터를 반영해서 몬스테 가져오기
@@ -222,8 +222,8 @@ public class DungeonManager : ThemeManager
 
         foreach (MonsterLiveData spawnData in monsterLiveData)
         {
-            Vector2 randomInsdeCircle = monsterSpawnPositions[spawnPosIndex].position;
-            StartCoroutine(SpawnMonster(randomInsdeCircle, spawnData));
+            Vector2 spawnPosition = monsterSpawnPositions[spawnPosIndex].position;
+            StartCoroutine(SpawnMonster(spawnPosition, spawnData));
             yield return null;
 
             if (++spawnPosIndex == monsterSpawnPositions.Length) spawnPosIndex = 0;
