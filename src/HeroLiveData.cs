@@ -65,8 +65,8 @@ public class HeroLiveData {
 	public List<SkillLiveData> SkillLiveDatas    => skillLiveDatas;
 	public BigNumber           CurrentPrice {
 		get {
-			if (currentPrice == (BigNumber)0) {
-				currentPrice = (BigNumber)costMetaData.sLvPrice;
+			if (currentPrice == 0) {
+				currentPrice = costMetaData.sLvPrice;
 				currentPrice = GetNextLevelPrice(level - 1);
 			}
 
@@ -140,9 +140,9 @@ public class HeroLiveData {
 
 		skillLiveDatas = new List<SkillLiveData>();
 		for (var i = 0; i < this.metaData.SkillDatas.Count; i++) {
-			var level        = IntValue.HERO_SKILL_LEVEL[i];
+			var activeLevel   = IntValue.HERO_SKILL_LEVEL[i];
 			var skillLiveData = new SkillLiveData();
-			skillLiveData.SetMetaSkillData(this.metaData.SkillDatas[i], level);
+			skillLiveData.SetMetaSkillData(this.metaData.SkillDatas[i], activeLevel);
 			skillLiveData.UpdateValue(this.level, forcedLevel);
 			skillLiveDatas.Add(skillLiveData);
 		}
