@@ -173,7 +173,7 @@ public class ThemeManager : MonoBehaviour {
         if (GameManager.Instance.CurrentPlayMode != PlayMode.DUNGEON) {
             var amountMeta = MetaDataLoader.Instance.GetConfigValue(ConfigKey.monster_gold_lv1);
             float goldAmount = amountMeta.value * (currentStage);
-            DataManager.Instance.UserData.AddGold((BigNumber)goldAmount);
+            DataManager.Instance.UserData.AddGold(goldAmount);
         }
     }
 
@@ -295,7 +295,7 @@ public class ThemeManager : MonoBehaviour {
 
     protected virtual IEnumerator SpawnMonsters() {
         List<MonsterLiveData> monsterLiveDatas = new List<MonsterLiveData>();
-        decimal level = currentStage > 30 ? (decimal)(currentStage - 29) : 1;
+        decimal level = currentStage > 30 ? currentStage - 29 : 1;
         if (metaData.mid_01 > 0) {
             monsterLiveDatas.Add(CreateMonsterLiveData(metaData.mid_01, level, 0, 3));
         }
@@ -414,8 +414,7 @@ public class ThemeManager : MonoBehaviour {
     }
 
     protected float GetRepeatTime() {
-        float meta = metaData.repeat;
-        return Mathf.Max(10f, meta - (float)currentStage / MetaDataLoader.Instance.StageMetaDatas.Count);
+        return Mathf.Max(10f, metaData.repeat - (float)currentStage / MetaDataLoader.Instance.StageMetaDatas.Count);
     }
 
     private void ShowChest() {
