@@ -395,8 +395,7 @@ public class UserData
     {
         // createdTime is treated as a tick count and the difference is turned into days, e.g.
         // 864,000,000,000 ticks gives 1.0; the result is fractional, not rounded.
-        var joinedDate = System.TimeSpan.FromTicks(GameManager.Now.Ticks - createdTime);
-        return joinedDate.TotalDays;
+        return System.TimeSpan.FromTicks(GameManager.Now.Ticks - createdTime).TotalDays;
     }
     public int GetGemAmount(Gem gem)
     {
