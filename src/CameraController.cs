@@ -205,7 +205,7 @@ public class CameraController : GameObjectSingleton<CameraController>
         switch (this.speed)
         {
             case CameraMoveSpeed.FAST:
-                dampTime = MIN_DISTANCE;
+                dampTime = 0.1f;
                 break;
             case CameraMoveSpeed.NORMAL:
                 dampTime = 0.25f;
