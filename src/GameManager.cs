@@ -185,23 +185,23 @@ public class GameManager : GameObjectSingleton<GameManager> {
 
 		if(Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)) {
 			if(GameManager.Instance.CurrentPlayMode == PlayMode.DUNGEON) {
-				string localici = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_NOTICS);
-				string localico = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_BACK_DUNGEON);
-				string localiyes = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_YES);
-				string localino = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_NO);
-				MessagePop.ShowPopup(localici, localico, localiyes, () => {
+				string title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_NOTICS);
+				string message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_BACK_DUNGEON);
+				string yes = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_YES);
+				string no = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_NO);
+				MessagePop.ShowPopup(title, message, yes, () => {
 					GameObjectSingleton<GameManager>.Instance.PlayTheme();
 					GameObjectSingleton<GameManager>.Instance.DungeonAutoPlay = false;
-				}, localino);
+				}, no);
 			}
 			else if(!UEPopup.HasPopup) {
-				string localiquito = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_END_GAME);
-				string localici = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_NOTICS);
-				string localiyes = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_YES);
-				string localino = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_NO);
-				MessagePop.ShowPopup(localici, localiquito, localiyes, () => {
+				string message = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_END_GAME);
+				string title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_NOTICS);
+				string yes = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_YES);
+				string no = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_NO);
+				MessagePop.ShowPopup(title, message, yes, () => {
 					Application.Quit();
-				}, localino);
+				}, no);
 			}
 		}
 		
