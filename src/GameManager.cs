@@ -206,7 +206,7 @@ public class GameManager : GameObjectSingleton<GameManager> {
 		}
 		
 		foreach(QuestLiveData quest in GameObjectSingleton<DataManager>.Instance.QuestLiveDatas) {
-			decimal levelUpCount = (decimal)quest.Update(Time.unscaledDeltaTime);
+			decimal levelUpCount = quest.Update(Time.unscaledDeltaTime);
 			if(levelUpCount > 0) {
 				BigNumber gold = GameObjectSingleton<DataManager>.Instance.GetQuestReward(quest) * levelUpCount;
 				
@@ -494,7 +494,7 @@ public class GameManager : GameObjectSingleton<GameManager> {
 			foreach(Monster targetMonster in ThemeManager.Instance.Monsters.ToArray()) {
 				if (targetMonster != null && targetMonster.IsTargetable())
 				{
-					targetMonster.SetRealDamage((BigNumber)ticDamage);
+					targetMonster.SetRealDamage(ticDamage);
 				}
 			}
 		}
