@@ -121,17 +121,17 @@ public class GameManager : GameObjectSingleton<GameManager> {
 
 	#region Tower Skill
 	public void CastTowerSkill(TowerSkillLiveData data) {
-		if(data.metaId == 110001) {		//Rain of fire
+		if(data.metaId == (int)TowerSkill.RAIN_OF_FIRE) {		//Rain of fire
 			StartCoroutine(CastRainOfFire(data));
 			data.ResetCoolTime(data.MetaData.cooltime * (1 - GameObjectSingleton<DataManager>.Instance.TrainingLiveDatas.Find(t => { return t.metaId == 100004; }).CurValue));			// 스킬 쿨타임 초기화
 			GameObjectSingleton<MissionManager>.Instance.UseTowerSkill();
 		}
-		else if(data.metaId == 110002) {		//Shield
+		else if(data.metaId == (int)TowerSkill.SHIELD) {		//Shield
 			StartCoroutine(CastShield(data));
 			data.ResetCoolTime(data.MetaData.cooltime * (1 - GameObjectSingleton<DataManager>.Instance.TrainingLiveDatas.Find(t => { return t.metaId == 100006; }).CurValue));			// 스킬 쿨타임 초기화
 			GameObjectSingleton<MissionManager>.Instance.UseTowerSkill();
 		}
-		else if(data.metaId == 110003) {		//Stun
+		else if(data.metaId == (int)TowerSkill.STUN) {		//Stun
 			StartCoroutine(CastStun(data));
 			data.ResetCoolTime(data.MetaData.cooltime * (1 - GameObjectSingleton<DataManager>.Instance.TrainingLiveDatas.Find(t => { return t.metaId == 100008; }).CurValue));			// 스킬 쿨타임 초기화
 			GameObjectSingleton<MissionManager>.Instance.UseTowerSkill();
