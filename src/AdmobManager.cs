@@ -10,11 +10,11 @@ public class AdmobManager : GameObjectSingleton<AdmobManager>
     private readonly string adAppId_Android = "YOUR_ADMOB_ANDROID_APP_ID";
     private readonly string adAppId_IOS = "YOUR_ADMOB_IOS_APP_ID";
 
-    private readonly string adRewarVideodId_ANDROID = "YOUR_ADMOB_ANDROID_REWARDED_UNIT_ID";
+    private readonly string adRewardVideoId_ANDROID = "YOUR_ADMOB_ANDROID_REWARDED_UNIT_ID";
     private readonly string adInterstitialId_ANDROID = "YOUR_ADMOB_ANDROID_INTERSTITIAL_UNIT_ID";
     private readonly string adBannerdId_ANDROID = "YOUR_ADMOB_ANDROID_BANNER_UNIT_ID";
 
-    private readonly string adRewarVideodId_IOS = "YOUR_ADMOB_IOS_REWARDED_UNIT_ID";
+    private readonly string adRewardVideoId_IOS = "YOUR_ADMOB_IOS_REWARDED_UNIT_ID";
     private readonly string adInterstitialId_IOS = "YOUR_ADMOB_IOS_INTERSTITIAL_UNIT_ID";
     private readonly string adBannerdId_IOS = "YOUR_ADMOB_IOS_BANNER_UNIT_ID";
 
@@ -118,17 +118,17 @@ public class AdmobManager : GameObjectSingleton<AdmobManager>
         }
     }
 
-    private string AdRewarVideodId
+    private string AdRewardVideoId
     {
         get
         {
             if (Application.platform == RuntimePlatform.Android)
             {
-                return adRewarVideodId_ANDROID;
+                return adRewardVideoId_ANDROID;
             }
             else if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                return adRewarVideodId_IOS;
+                return adRewardVideoId_IOS;
             }
             else
             {
@@ -185,7 +185,7 @@ public class AdmobManager : GameObjectSingleton<AdmobManager>
         if (!IsRwdAdLoaded())
         {
             AdRequest request = new AdRequest.Builder().Build();
-            rewardBasedVideo.LoadAd(request, AdRewarVideodId);
+            rewardBasedVideo.LoadAd(request, AdRewardVideoId);
         }
     }
 
