@@ -1,7 +1,7 @@
 /*
  * Shows the rebirth offer. On opening, it totals the treasure bonus rates and works out key and
  * hero point rewards from the current stage, keeping them in fields. Either button runs
- * ProgressRebrith; the paid button first spends diamonds and doubles the reward. That coroutine
+ * ProgressRebirth; the paid button first spends diamonds and doubles the reward. That coroutine
  * fades a white overlay in, grants the rewards, calls DataManager.Rebirth, fades the overlay out
  * and grants a one-time first rebirth bonus. It then hides the popup and, outside the editor,
  * starts a cloud save.
@@ -42,7 +42,7 @@ public class RebirthPop : UEPopup
 	private CanvasGroup white;
 
 	/// <summary>
-	/// Reward amounts are set by Show and read by ProgressRebrith, so Show must run before either
+	/// Reward amounts are set by Show and read by ProgressRebirth, so Show must run before either
 	/// button is pressed.
 	/// </summary>
 	private int key;
@@ -100,7 +100,7 @@ public class RebirthPop : UEPopup
 	public void OnClickRebirthButton()
 	{
 		AudioManager.PlaySFX(SFX_UI.button_click);
-		StartCoroutine(ProgressRebrith());
+		StartCoroutine(ProgressRebirth());
 	}
 
 	public void OnClickDoubleButton()
@@ -113,7 +113,7 @@ public class RebirthPop : UEPopup
 		{
 			if (GameObjectSingleton<DataManager>.Instance.PurchaseUsingDia(Price.REBIRTH_DOUBLE))
 			{
-				StartCoroutine(ProgressRebrith(true));
+				StartCoroutine(ProgressRebirth(true));
 				AnalyticsManager.UseDia(Price.REBIRTH_DOUBLE, AnalyticsManager.DIA_CAT_USE.REBIRTH_DOUBLE);
 			}
 		}
@@ -129,7 +129,7 @@ public class RebirthPop : UEPopup
 			}, btn2Str, null);
 		}
 	}
-	private IEnumerator ProgressRebrith(bool isDouble = false)
+	private IEnumerator ProgressRebirth(bool isDouble = false)
 	{
 		AudioManager.PlaySFX(SFX_UI.sfx_rebirth);
 
