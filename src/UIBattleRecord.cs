@@ -36,7 +36,7 @@ public class UIBattleRecord : MonoBehaviour
             if (records != null && records.Length > 0)
             {
                 List<NTBattleInfo> recordList = new List<NTBattleInfo>(records);
-                SetRankingData(recordList);
+                SetRecordData(recordList);
             }
         });
     }
@@ -44,7 +44,7 @@ public class UIBattleRecord : MonoBehaviour
     /// <summary>
     /// 리스트 초기화
     /// </summary>
-    private void SetRankingData(List<NTBattleInfo> recordList)
+    private void SetRecordData(List<NTBattleInfo> recordList)
     {
         listContainer = listScrollRect.content.gameObject.GetComponent<UEListContainer>();
         if (listContainer == null)
