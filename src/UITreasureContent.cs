@@ -37,9 +37,9 @@ public class UITreasureContent : TabContent
             listContainer = scrollRect.content.gameObject.AddComponent<UEListContainer>();
         }
         listContainer.ClearList();
-        listContainer.InitListData(itemPrefab, dataList.Count, 1, 10f, scrollRect, new UEListContainer.OnUpdateItem((int index, UEListComponent item) =>
+        listContainer.InitListData(itemPrefab, dataList.Count, 1, 10f, scrollRect, (int index, UEListComponent item) =>
         {
             ((UITreasureItem)item).Data = dataList[index];
-        }));
+        });
     }
 }
