@@ -109,7 +109,7 @@ public class UIIntro : GameObjectSingleton<UIIntro>
         // story
         string storyText = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(lastStory);
 
-        yield return StartCoroutine(WriteStroy(storyText));
+        yield return StartCoroutine(WriteStory(storyText));
 
         yield return new WaitForSeconds(2f);
         
@@ -139,7 +139,7 @@ public class UIIntro : GameObjectSingleton<UIIntro>
         Destroy(gameObject);
     }
 
-    IEnumerator WriteStroy(string story)
+    IEnumerator WriteStory(string story)
     {
         storyText.text = story;
         limitVisibleCharacters.visibleCharacterCount = 0;
