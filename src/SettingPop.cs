@@ -102,8 +102,7 @@ public class SettingPop : UEPopup
 	}
 
 	/// <summary>
-	/// -1 and -2 are Unity's SleepTimeout.NeverSleep and SleepTimeout.SystemSetting. On keeps the
-	/// screen awake; off returns control to the device setting.
+	/// On keeps the screen awake; off returns control to the device setting.
 	/// </summary>
 	public void OnSwitchKeppScreen(bool onOff)
 	{
@@ -112,11 +111,11 @@ public class SettingPop : UEPopup
 		GameObjectSingleton<DataManager>.Instance.SaveSettingData();
 		if (GameObjectSingleton<DataManager>.Instance.SettingData.keepScreenOn)
 		{
-			Screen.sleepTimeout = -1;
+			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		}
 		else
 		{
-			Screen.sleepTimeout = -2;
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		}
 	}
 
