@@ -37,7 +37,7 @@ public class UITabContents : GameObjectSingleton<UITabContents>
 
     public void OnClickTab(int tabIndex)
     {
-        if (tabIndex == 3)
+        if (tabIndex == (int)Tab.BATTLE)
         {
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
@@ -81,21 +81,21 @@ public class UITabContents : GameObjectSingleton<UITabContents>
 
         GameObjectSingleton<FirebaseManager>.Instance.OpenTab(currentTab);
 
-        if (!GameObjectSingleton<DataManager>.Instance.UserData.showQuestTap && tabIndex == 1)
+        if (!GameObjectSingleton<DataManager>.Instance.UserData.showQuestTap && tabIndex == (int)Tab.QUEST)
         {
             GameObjectSingleton<DataManager>.Instance.UserData.showQuestTap = true;
             GameObjectSingleton<DataManager>.Instance.SaveUserData();
             goldGuideObj.SetActive(false);
         }
 
-        if (!GameObjectSingleton<DataManager>.Instance.UserData.showNewPackage && tabIndex == 6)
+        if (!GameObjectSingleton<DataManager>.Instance.UserData.showNewPackage && tabIndex == (int)Tab.SHOP)
         {
             GameObjectSingleton<DataManager>.Instance.UserData.showNewPackage = true;
             GameObjectSingleton<DataManager>.Instance.SaveUserData();
             shopNewObj.SetActive(false);
         }
 
-        if (tabIndex == 2 && GameObjectSingleton<DataManager>.Instance.SettingData.showGuideDungeonEnter)
+        if (tabIndex == (int)Tab.DUNGEON && GameObjectSingleton<DataManager>.Instance.SettingData.showGuideDungeonEnter)
         {
             GuideDungeonEnterPop.ShowPopup();
         }
