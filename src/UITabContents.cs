@@ -126,7 +126,7 @@ public class UITabContents : GameObjectSingleton<UITabContents>
     {
         base.Awake();
 
-        float ratio = 0.5625f / ((float)Screen.width / (float)Screen.height);
+        float ratio = 0.5625f / ((float)Screen.width / Screen.height);
 
         rectTransform = GetComponent<RectTransform>();
 
