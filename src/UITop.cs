@@ -287,7 +287,7 @@ public class UITop : MonoBehaviour
 
 	public void UpdateCPC()
 	{
-		cpcObj.SetActive(GameObjectSingleton<DataManager>.Instance.IsOnCrossPromotion && GameObjectSingleton<DataManager>.Instance.UserData.cpcClickList.IndexOf(1) < 0);
+		cpcObj.SetActive(GameObjectSingleton<DataManager>.Instance.IsOnCrossPromotion && GameObjectSingleton<DataManager>.Instance.UserData.cpcClickList.IndexOf((int)CPCType.WONDERSTONE) < 0);
 	}
 
 	public void OnClickGoldBuff()
