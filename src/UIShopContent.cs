@@ -136,7 +136,7 @@ public class UIPackageShopItem : UEListComponent
         AnalyticsManager.GetDia(GameObjectSingleton<DataManager>.Instance.UserData.speicalOrder1.dia, AnalyticsManager.DIA_CAT_PAID.SPECIAL_1);
 
         HeroLiveData liveData = (new HeroLiveData(GameObjectSingleton<DataManager>.Instance.UserData.lastHeroId++, GameObjectSingleton<DataManager>.Instance.UserData.speicalOrder1.hero))
-                              .SetState(HeroState.NONE) as HeroLiveData;
+                              .SetState(HeroState.NONE);
 
 
         liveData.SetMetaData(GameObjectSingleton<MetaDataLoader>.Instance.HeroMetaDatas.Find(data => data.id == liveData.metaId));
@@ -167,7 +167,7 @@ public class UIPackageShopItem : UEListComponent
 
         if(GameObjectSingleton<DataManager>.Instance.UserData.speicalOrder1.hero > 0)
         {
-            var pop = HeroPop.ShowPopup(liveData as HeroLiveData, HeroPopType.NEW);
+            var pop = HeroPop.ShowPopup(liveData, HeroPopType.NEW);
             GameObjectSingleton<MissionManager>.Instance.NewHero();
 
             yield return new WaitUntil(() => pop.CompleteHide);
