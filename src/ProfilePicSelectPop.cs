@@ -83,7 +83,6 @@ public class ProfilePicSelectPop : UEPopup
 		titleText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.UI_PROFILE_EDIT_TITLE);
 		confirmBtnText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_OK);
 		cancelBtnText.text = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_CANCEL);
-		var user = NetworkManager.User;
 		selectedId = NetworkManager.User.hid;
 		InitList();
 		listScrollRect.StopMovement();
