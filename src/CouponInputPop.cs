@@ -86,8 +86,8 @@ public class CouponInputPop : UEPopup
         {
             if (reward.type.Equals("DIA"))
             {
-                string title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_GET_COUPON_REWARD_DIA);
-                string message = string.Format(title, reward.value.ToString("n0"));
+                string format = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_GET_COUPON_REWARD_DIA);
+                string message = string.Format(format, reward.value.ToString("n0"));
                 string ok = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_OK);
                 string notics = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_NOTICS);
                 ImageMessagePopType type = (reward.value > 1000) ? ImageMessagePopType.GOLD : ImageMessagePopType.SILVER;
@@ -98,8 +98,8 @@ public class CouponInputPop : UEPopup
 
             if (reward.type.Equals("HP"))
             {
-                string title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_GET_COUPON_REWARD_HP);
-                string message = string.Format(title, reward.value.ToString("n0"));
+                string format = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_GET_COUPON_REWARD_HP);
+                string message = string.Format(format, reward.value.ToString("n0"));
                 string ok = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_OK);
                 string notics = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_NOTICS);
                 MessagePop pop = MessagePop.ShowPopup(notics, message, ok, null, null, null);
@@ -107,8 +107,8 @@ public class CouponInputPop : UEPopup
             }
             if (reward.type.Equals("KEY"))
             {
-                string title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_GET_COUPON_REWARD_KEY);
-                string message = string.Format(title, reward.value.ToString("n0"));
+                string format = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_GET_COUPON_REWARD_KEY);
+                string message = string.Format(format, reward.value.ToString("n0"));
                 string ok = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_OK);
                 string notics = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_NOTICS);
                 MessagePop pop = MessagePop.ShowPopup(notics, message, ok, null, null, null);
@@ -116,8 +116,8 @@ public class CouponInputPop : UEPopup
             }
             if (reward.type.Equals("GEM"))
             {
-                string title = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_GET_COUPON_REWARD_GEM);
-                string message = string.Format(title, reward.value.ToString("n0"));
+                string format = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.MSG_GET_COUPON_REWARD_GEM);
+                string message = string.Format(format, reward.value.ToString("n0"));
                 string ok = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_BTN_OK);
                 string notics = GameObjectSingleton<MetaDataLoader>.Instance.GetLocalizeText(Localize.COMMON_NOTICS);
                 MessagePop pop = MessagePop.ShowPopup(notics, message, ok, null, null, null);
